@@ -1,0 +1,276 @@
+using Microsoft.Maui;
+using AlleRix.Resources.Languages;
+namespace AlleRix.ViewModels;
+
+public class PaymentViewModel : BaseViewModel
+{
+    public bool _isInitialLoadComplete = false;
+    public string TotalDueBalance;
+
+    private readonly PaymentsApiManager _apiManager = new();
+    private ObservableCollection<Invoice> _paymentItems;
+    private PremiumFeeDetailsResponse _premiumFeeDetailsResponse;
+    private string _dueAmount;
+    public string _afterHoursMessage;
+    public string _premiumMessage;
+    public bool _isRecon = false;
+
+    #region Properties
+    public ObservableCollection<Invoice> PaymentItems
+    {
+        get => _paymentItems;
+        set
+        {
+            if (_paymentItems == value)
+                return;
+
+            _paymentItems = value;
+            OnPropertyChanged(nameof(PaymentItems));
+        }
+    }
+
+    public PremiumFeeDetailsResponse PremiumFeeDetails
+    {
+        get => _premiumFeeDetailsResponse;
+        set
+        {
+            if (_premiumFeeDetailsResponse == value)
+                return;
+
+            _premiumFeeDetailsResponse = value;
+            OnPropertyChanged(nameof(PremiumFeeDetails));
+        }
+    }
+
+    public string DueAmount
+    {
+        get => _dueAmount;
+        set
+        {
+            if (_dueAmount == value)
+                return;
+
+            _dueAmount = value;
+            OnPropertyChanged(nameof(DueAmount));
+        }
+    }
+
+    public string DisplayReconFee
+    {
+        get => _displayReconFee;
+        set
+        {
+            if (_displayReconFee == value)
+                return;
+
+            _displayReconFee = value;
+            OnPropertyChanged(nameof(DisplayReconFee));
+        }
+    }
+
+    public string AfterHoursMessage
+    {
+        get => _afterHoursMessage;
+        set
+        {
+            if (_afterHoursMessage == value)
+                return;
+
+            _afterHoursMessage = value;
+            OnPropertyChanged(nameof(AfterHoursMessage));
+        }
+    }
+
+    public string PremiumMessage
+    {
+        get => _premiumMessage;
+        set
+        {
+            if (_premiumMessage == value)
+                return;
+
+            _premiumMessage = value;
+            OnPropertyChanged(nameof(PremiumMessage));
+        }
+    }
+
+
+    public bool IsRecon
+    {
+        get => _isRecon;
+        set
+        {
+            if (_isRecon == value)
+                return;
+
+            _isRecon = value;
+            OnPropertyChanged(nameof(IsRecon));
+        }
+    }
+
+    public string _displayReconFee = "N";
+    #endregion Properties
+
+    #region Constructor
+    public PaymentViewModel()
+    {
+        _paymentItems = new ObservableCollection<Invoice>();
+    }
+    #endregion Constructor
+
+    #region Methods
+    /// <summary>
+    /// Fetches the premium fee first because its DisplayPremiumFee flag decides the Premium value
+    /// sent in the payment info request.
+    /// </summary>
+    public async Task GetPaymentInfo()
+    {
+        try
+        {
+            await AppShell.ExecuteIfConnected(async () =>
+            {
+                string premium = "N";
+                PremiumFeeDetails = new PremiumFeeDetailsResponse();
+                var customerAccountApiManager = new Managers.CustomerAccountApiManager();
+                var premiumFeeDetails = new PremiumFeeRequest();
+                var mapperConfiguration = new MapperConfiguration(cfg =>
+                {
+                    cfg.CreateMap<BaseModel, PremiumFeeRequest>();
+                });
+                var mapper = mapperConfiguration.CreateMapper();
+                premiumFeeDetails = mapper.Map<PremiumFeeRequest>(AppShell.CurrentBaseModel());
+
+                PremiumFeeDetails = await customerAccountApiManager.GetPremiumFee(premiumFeeDetails);
+                if (PremiumFeeDetails.Result.DisplayPremiumFee == "Y")
+                {
+                    premium = "Y";
+                    IsRecon = true;
+                    // The "{0}" placeholder in the localized text is replaced with the charge
+                    // amount.
+                    AfterHoursMessage = AppResources.AfterHoursText.Replace("{0}", PremiumFeeDetails.Result.ChargeAmount.ToString());
+                }
+                else
+                {
+                    IsRecon = false;
+                    AfterHoursMessage = "";
+                }
+                var mapperConfiguration1 = new MapperConfiguration(cfg =>
+                {
+                    cfg.CreateMap<BaseModel, Tally.Engage.Models.Payment.PaymentInfo>();
+                });
+                var mapper1 = mapperConfiguration1.CreateMapper();
+                var request = mapper1.Map<Tally.Engage.Models.Payment.PaymentInfo>(AppShell.CurrentBaseModel());
+                // Amount "0" with mode "RET" asks the server for the current balance, not a
+                // specific payment.
+                request.Amount = "0";
+                request.Mode = "RET";
+                request.Premium = premium;
+
+                var response = await _apiManager.GetPaymentInfo("RET", request);
+
+                var invoice = response.Result;
+
+                var numberStyle = NumberStyles.AllowLeadingWhite
+                | NumberStyles.AllowTrailingWhite
+                | NumberStyles.AllowLeadingSign
+                | NumberStyles.AllowTrailingSign
+                | NumberStyles.AllowDecimalPoint
+                | NumberStyles.AllowThousands
+                | NumberStyles.AllowCurrencySymbol;
+
+                var cultureInfo = new CultureInfo("en-US");
+                decimal outresult;
+
+                // Parsed with en-US rules whatever the device culture; on parse failure outresult
+                // is zero, so the balance shows "0.00".
+                decimal.TryParse(invoice.TotalBalance, numberStyle, cultureInfo, out outresult);
+
+                // The "n" format adds group separators and two decimals under the current culture,
+                // e.g. 1234.5 becomes "1,234.50".
+                invoice.TotalBalance = outresult.ToString("n");
+
+                invoice.AmountToBePaid = outresult.ToString("n");
+
+                // Uses the name of the selected linked account, falling back to the current user's
+                // account name when it is not found.
+                var accountName = AppShell.CustomerAccounts.Count > 0 ? AppShell.CustomerAccounts.Find(x => x.AccountId.ToString() == Settings.SelectedId) : null;
+                var name = accountName != null ? accountName.AccountName : AppShell.CurrentUser?.AccountName;
+
+                invoice.AccountName = name;
+
+                // The recon fee message is kept only when the flag is "Y" and there is text;
+                // otherwise the message is blanked.
+                if (invoice.DisplayReconFee == "Y" && !string.IsNullOrEmpty(invoice.PaymentMessage))
+                {
+                    DisplayReconFee = invoice.DisplayReconFee;
+                }
+                else
+                {
+                    invoice.PaymentMessage = "";
+                }
+
+                // Collection and bound properties are updated on the UI thread because this runs
+                // after awaited network calls.
+                Application.Current.Dispatcher.Dispatch(async () =>
+                {
+                    TotalDueBalance = invoice.TotalBalance;
+                    DueAmount = invoice.TotalBalance;
+                    PaymentItems.Clear();
+                    PaymentItems.Add(invoice);
+                });
+
+                // Set before the dispatched update has necessarily run, so the flag can be true
+                // while PaymentItems is still empty.
+                _isInitialLoadComplete = true;
+            });
+        }
+        catch (Exception ex)
+        {
+            await Utils.LogErrorToServer(ex.Message, "GetPaymentInfo");
+        }
+    }
+
+    /// <summary>
+    /// "After" adds the premium charge to the balance; any other value restores the plain balance.
+    /// </summary>
+    public async Task UpdatePaymentMessage(string type)
+    {
+        try
+        {
+            string message = "";
+            // Assumes GetPaymentInfo has already added an invoice; with an empty list this throws
+            // and the exception is only logged.
+            var invoice = PaymentItems[0];
+            // Parses the "n"-formatted balance using the current culture, so group separators must
+            // match the device culture.
+            var amount = Convert.ToDecimal(invoice.TotalBalance);
+            if (type == "After")
+            {
+                message = PremiumFeeDetails.Result.PremiumMessage;
+                amount += PremiumFeeDetails.Result.ChargeAmount;
+                invoice.AmountToBePaid = amount.ToString();
+            }
+            else
+            {
+                message = "";
+                invoice.AmountToBePaid = amount.ToString();
+            }
+            Application.Current.Dispatcher.Dispatch(async () =>
+            {
+
+                PremiumMessage = message;
+                DueAmount = amount.ToString();
+                var item = PaymentItems[0];
+                item.AmountToBePaid = invoice.AmountToBePaid;
+                // Reassigning the same item at index 0 raises a Replace notification so bound
+                // views refresh the amount.
+                PaymentItems[0] = item;
+            });
+        }
+        catch (Exception ex)
+        {
+            await Utils.LogErrorToServer(ex.Message, "GetPaymentInfo");
+        }
+    }
+    #endregion Methods
+}

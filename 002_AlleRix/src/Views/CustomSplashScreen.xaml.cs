@@ -1,0 +1,41 @@
+using System.Threading.Tasks;
+using Syncfusion.Maui.Expander;
+using AlleRix.Effects;
+
+namespace AlleRix.Views;
+
+public partial class CustomSplashScreen : ContentPage
+{
+	public CustomSplashScreen()
+	{
+		InitializeComponent();
+
+        // Runs on every appearance; the one-second delay lets the splash show before the logo
+        // moves.
+        this.Appearing += async (s, e) =>
+        {
+            await Task.Delay(1000);
+
+            var t1 = logoImage.TranslateTo(400d, 0d, 3000, Easing.Linear);
+            var t2 = logoImage.ScaleTo(1.5, 3000, Easing.Linear);
+
+            // Both animations run together for 3000 ms; navigation waits until they finish.
+            await Task.WhenAll(t1, t2);
+
+            await NavigateToMainApplication();
+        };
+    }
+
+    private async Task NavigateToMainApplication()
+    {
+        if (App.Current != null)
+        {
+            // Replacing MainPage drops this splash page for the shell.
+            App.Current.MainPage = new AppShell();
+        }
+        else
+        {
+            Console.WriteLine("Application.Current is null");
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using AutoMapper;
+
+using AlleRix.Constants;
+using AlleRix.Managers;
+using AlleRix.Resources.Languages;
+
+using Tally.Engage.Models;
+using Tally.Engage.Models.Core;
+using Tally.Engage.Models.Customer;
+using Tally.Engage.Models.NOC;
+
+namespace AlleRix.Views.RequestNOC
+{
+    public partial class RequestNOC : ContentPage
+    {
+        #region Methods
+
+        /// <summary>
+        /// Updates the EFT details and submits the NOC request.
+        /// </summary>
+        /// <returns></returns>
+        async Task UpdateContact()
+        {
+            try
+            {
+                // A new mapper is built on each call; only properties shared by name with the base
+                // model are copied.
+                var mapperPersionalInfo = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, EFTDetails>()).CreateMapper();
+                var basePersionalInfo = AppShell.CurrentBaseModel();
+
+                var EFTDetails = mapperPersionalInfo.Map<EFTDetails>(basePersionalInfo);
+
+                EFTDetails.EFTBeneficiary = entryEFTBeneficiary.Text;
+                EFTDetails.EFTBeneficiaryApproved = switchEFTBeneficiaryApproved.IsToggled ? "Y" : "N";
+                EFTDetails.EFTIBAN = entryEFTIBAN.Text;
+                // With no bank picked, the code is sent as null rather than throwing.
+                EFTDetails.EFTBankCode = ((LookupValueDisplay)pickerEFTBankName.SelectedItem)?.Code;
+                EFTDetails.EFTOptOut = switchEFTOptOut.IsToggled ? "Y" : "N";
+
+                var response = await new MimoApiManager().UpdateEFTDetails(EFTDetails);
+
+                if (response.ResponseMessages != null)
+                {
+                    // Every Information message from the EFT update files its own NOC request, so
+                    // two such messages file it twice and none files it never.
+                    foreach (var item in response.ResponseMessages)
+                    {
+                        // Message types are compared by their string names, so a type outside the
+                        // enum's named values never matches Information.
+                        if (item.MessageType.ToString() != ResponseMessageType.Information.ToString())
+                        {
+                            Utils.ShowNotification(item.Message, ToastNotificationType.Warning);
+
+                            continue;
+                        }
+
+                        var mapperRequest = new MapperConfiguration(cfg =>
+                        {
+                            cfg.CreateMap<BaseModel, NOCRequest>();
+                        }).CreateMapper();
+
+                        var baseViewModel = AppShell.CurrentBaseModel();
+
+                        var request = mapperRequest.Map<NOCRequest>(baseViewModel);
+
+                        // The "s" format gives a sortable date-time with no time zone, such as
+                        // 2024-05-31T00:00:00.
+                        request.NocDate = dpMoveOutDate.Date.ToString("s");
+                        request.EmailAddress = txtEmail.Text;
+                        var response2 = await _apiManager.ProcessNOCRequest(request);
+
+                        if (response2.ResponseMessages != null)
+                        {
+                            foreach (var item2 in response2.ResponseMessages)
+                            {
+                                if (item2.MessageType.ToString() == ResponseMessageType.Information.ToString())
+                                {
+                                    // Any Information reply that mentions a SQL exception shows
+                                    // the generic application error instead of the raw text.
+                                    Utils.ShowSnackBar(item2.Message.Contains("Sql Exception:") ? AppResources.ApplicationError : item2.Message, AppConstants.ToastTimeSpan, ToastNotificationType.Information);
+
+                                    var VOCDetails = new VOCDetailsResponse();
+
+                                    VOCDetails = await new SystemApiManager().GetVOCDetails(AppShell.CurrentUser.PartyId.ToString(), "VOCURL_PAY");
+
+                                    // The survey opens only when the lookup returns an Information
+                                    // reply with a non-empty URL; a null ResponseMessage or Result
+                                    // here throws.
+                                    if (VOCDetails != null && VOCDetails.ResponseMessage.MessageType == ResponseMessageType.Information && !string.IsNullOrEmpty(VOCDetails.Result.VOCURL))
+                                    {
+                                        await ProcessVOC(VOCDetails);
+                                    }
+                                }
+                                else
+                                {
+                                    // Any non-Information type other than Warning shows as an
+                                    // error.
+                                    var type = item2.MessageType == ResponseMessageType.Warning ? ToastNotificationType.Warning : ToastNotificationType.Error;
+
+                                    Utils.ShowNotification(item2.Message, type);
+
+                                    continue;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.LogError(ex, GetType().Name);
+                Utils.ShowNotification(AppResources.ExceptionDesc, ToastNotificationType.Error);
+            }
+            finally
+            {
+                // Clears the busy state on every path, including failures caught above.
+                OnIsBusy(false);
+            }
+        }
+
+        #endregion
+    }
+}
