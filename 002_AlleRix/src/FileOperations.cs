@@ -120,7 +120,7 @@ namespace AlleRix
                 intent.SetDataAndType(uri, mimeType);
                 // Without this flag, the receiving app cannot read the content URI.
                 intent.AddFlags(ActivityFlags.GrantReadUriPermission);
-                Platform.CurrentActivity.StartActivityForResult(intent, 1);
+                context.StartActivity(intent);
             }
         }
     }

@@ -15,7 +15,7 @@ namespace AlleRix.Managers
         /// </summary>
         protected string GetWebApiPathUrl()
         {
-            return "https://mobileapi.utility-portal.example/api";
+            return Environment.GetEnvironmentVariable("ALLERIX_API_URL") ?? "https://mobileapi.utility-portal.example/api";
         }
         public async Task<T> Get<T>(string apiPattern, Dictionary<string, string>? urlSegments = null, Dictionary<string, string>? apiParameters = null, Dictionary<string, string>? headers = null,
            Dictionary<string, string>? queryParameters = null) where T : class, new()
@@ -45,7 +45,7 @@ namespace AlleRix.Managers
         public async Task<T> AuthorizedPut<T>(string apiPattern,  object postObject, string userName, Dictionary<string, string>? urlSegments = null)
             where T : class, new()
         {
-            return await AuthorizedPut<T>(GetWebApiPathUrl() + apiPattern, postObject, userName, urlSegments);
+            return await AuthorizedPutAsync<T>(GetWebApiPathUrl() + apiPattern, postObject, userName, urlSegments);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace AlleRix.Managers
         {
             try
             {
-                return await _restClient.AuthorizedPost<InvoiceResponse>(_apiBasePath + $"/customer/payment-info/{mode}", paymentInfo);
+                return await _restClient.AuthorizedPost<InvoiceResponse>(_apiBasePath + $"/customer/payment-info/{mode}", paymentInfo, "");
             }
             catch (Exception ex)
             {
@@ -41,7 +41,7 @@ namespace AlleRix.Managers
             {
                 // gate and source are formatted into the path as text, so their string form
                 // decides the route called.
-                return await _restClient.AuthorizedPost<Tally.Engage.Models.Payment.Payments>($"{_apiBasePath}/customer/{gate}/payment-request/{source}", paymentRequest);
+                return await _restClient.AuthorizedPost<Tally.Engage.Models.Payment.Payments>($"{_apiBasePath}/customer/{gate}/payment-request/{source}", paymentRequest, "");
             }
             catch (Exception ex)
             {
@@ -56,7 +56,7 @@ namespace AlleRix.Managers
             {
                 // Same route as the initiate call but with payment-response in place of
                 // payment-request. The body is also a PaymentRequest.
-                return await _restClient.AuthorizedPost<Tally.Engage.Models.Payment.Payments>($"{_apiBasePath}/customer/{gate}/payment-response/{source}", paymentResponse);
+                return await _restClient.AuthorizedPost<Tally.Engage.Models.Payment.Payments>($"{_apiBasePath}/customer/{gate}/payment-response/{source}", paymentResponse, "");
             }
             catch (Exception ex)
             {

@@ -23,7 +23,7 @@ namespace AlleRix.Managers
             {
                 // The id goes in the path and baseModel is the body. On any exception an empty
                 // Transactions comes back instead.
-                return await _restClient.AuthorizedPost<Transactions>($"{_apiBasePath}/{id}", baseModel);
+                return await _restClient.AuthorizedPost<Transactions>($"{_apiBasePath}/{id}", baseModel, "");
             }
             catch (Exception ex)
             {

@@ -109,6 +109,18 @@ public class PaymentViewModel : BaseViewModel
     }
 
     public string _displayReconFee = "N";
+
+    /// <summary>
+    /// Set when the last payment request was refused; the page shows its message.
+    /// </summary>
+    public PaymentError Error { get; set; }
+
+    public DateTime PayDate { get; set; }
+
+    /// <summary>
+    /// True when the after-hours option, with its premium charge, was chosen.
+    /// </summary>
+    public bool IsAfterHours { get; private set; }
     #endregion Properties
 
     #region Constructor
@@ -244,6 +256,7 @@ public class PaymentViewModel : BaseViewModel
             // Parses the "n"-formatted balance using the current culture, so group separators must
             // match the device culture.
             var amount = Convert.ToDecimal(invoice.TotalBalance);
+            IsAfterHours = type == "After";
             if (type == "After")
             {
                 message = PremiumFeeDetails.Result.PremiumMessage;
@@ -272,5 +285,41 @@ public class PaymentViewModel : BaseViewModel
             await Utils.LogErrorToServer(ex.Message, "GetPaymentInfo");
         }
     }
+
+    /// <summary>
+    /// Sends the payment request for the invoice shown and opens the gateway the server hands
+    /// back; a refusal is kept in Error.
+    /// </summary>
+    public async Task ProceedExecute()
+    {
+        await AppShell.ExecuteIfConnected(async () =>
+        {
+            var mapper = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, PaymentRequest>()).CreateMapper();
+            var request = mapper.Map<PaymentRequest>(AppShell.CurrentBaseModel());
+            request.Action = PaymentAction.Request;
+            request.Source = Source.Mobile;
+            request.Amount = PaymentItems[0].AmountToBePaid;
+            request.TotalAmount = PaymentItems[0].AmountToBePaid;
+            if (IsAfterHours)
+            {
+                request.Premium = "Y";
+                request.PremiumFee = PremiumFeeDetails.Result.ChargeAmount.ToString("0.00", CultureInfo.InvariantCulture);
+            }
+
+            var response = await _apiManager.ProcessPaymentRequest(Gateway.CCAvenue, Source.Mobile, request);
+            if (!string.IsNullOrEmpty(response?.FormUrl))
+                await Browser.Default.OpenAsync(response.FormUrl, BrowserLaunchMode.SystemPreferred);
+            else
+                Error = new PaymentError { ErrorMessage = response?.Message ?? AppResources.ExceptionDesc };
+        });
+    }
     #endregion Methods
+}
+
+/// <summary>
+/// A payment request the server refused.
+/// </summary>
+public class PaymentError
+{
+    public string ErrorMessage { get; set; }
 }

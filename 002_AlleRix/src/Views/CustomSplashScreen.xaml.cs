@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Syncfusion.Maui.Expander;
-using AlleRix.Effects;
 
 namespace AlleRix.Views;
 

@@ -75,7 +75,7 @@ public partial class ForgotPasswordPage : ContentPage
                             if (message.MessageType.ToString() != ResponseMessageType.Information.ToString())
                                 Utils.ShowNotification(message.Message);
                             else
-                                Utils.ShowSnackBar(message.Message.Contains("Sql Exception:") ? Resources.Languages.AppResources.ApplicationError : message.Message, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);
+                                Utils.ShowSnackBar(message.Message.Contains("Sql Exception:") ? AlleRix.Resources.Languages.AppResources.ApplicationError : message.Message, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);
                         }
                     }
                 }
@@ -94,11 +94,11 @@ public partial class ForgotPasswordPage : ContentPage
                 // Shown after the finally block, so the busy state is already cleared when the
                 // error appears.
                 if (showAlert)
-                    Utils.ShowSnackBar(Resources.Languages.AppResources.ExceptionDesc, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);
+                    Utils.ShowSnackBar(AlleRix.Resources.Languages.AppResources.ExceptionDesc, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);
             });
         }
         else
-            Utils.ShowSnackBar(Resources.Languages.AppResources.RequiredFieldsDesc, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);
+            Utils.ShowSnackBar(AlleRix.Resources.Languages.AppResources.RequiredFieldsDesc, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);
     }
 
     private async void OnIsBusy(bool value)
@@ -112,7 +112,7 @@ public partial class ForgotPasswordPage : ContentPage
         else
         {
             btnSubmit.IsEnabled = true;
-            btnSubmit.Text = Resources.Languages.AppResources.SubmitText;
+            btnSubmit.Text = AlleRix.Resources.Languages.AppResources.SubmitText;
             InnerActivityIndicator.IsVisible = false;
         }
 

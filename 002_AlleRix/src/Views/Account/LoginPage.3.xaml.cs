@@ -1,4 +1,3 @@
-using AlleRix.ViewModels.Account;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using Microsoft.Maui.Graphics;

@@ -5,7 +5,6 @@ using Microsoft.Maui.Layouts;
 using Microsoft.Maui.ApplicationModel;
 using Tally.Engage.Models;
 using Tally.Engage.Models.Customer;
-using AlleRix.Common;
 using AlleRix.Constants;
 using AlleRix.Resources.Languages;
 using AlleRix.ViewModels;

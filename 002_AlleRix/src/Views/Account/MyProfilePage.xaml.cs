@@ -172,7 +172,7 @@ public partial class MyProfilePage : IQueryAttributable
                     customerDetail.CustIdCode = pickerDocumentType.SelectedIndex == 0 ? txtEmiratesId.Text : txtPassport.Text;
                     // The date is sent as dd/MM/yyyy, while it is read back as MM/dd/yyyy with a
                     // time, so both formats must stay as they are.
-                    customerDetail.CustIdDate = pickerDate.Date.ToString("dd/MM/yyyy");
+                    customerDetail.CustIdDate = pickerDate.Date?.ToString("dd/MM/yyyy");
                     customerDetail.PhoneNo = txtPhoneNumber.Text;
                     customerDetail.MobileNo = entryMobile.Text;
 
@@ -185,7 +185,7 @@ public partial class MyProfilePage : IQueryAttributable
                     {
                         foreach (var response in resultObj.ResponseMessages)
                         {
-                            if (response.MessageType.ToString() == ResponseMessageType.Info.ToString())
+                            if (response.MessageType.ToString() == ResponseMessageType.Information.ToString())
                             {
                                 Utils.ShowNotification(response.Message, ToastNotificationType.Success);
                             }

@@ -1,12 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
-using AlleRix.Behaviours;
-using AlleRix.Enums;
 using AlleRix.Resources.Languages;
-using AlleRix.Utility;
-using AlleRix.ViewModels.Base;
-using AlleRix.ViewModels.Consultation;
 using Tally.Engage.Models;
-using static AlleRix.Resources.Languages.Resources;
+using static AlleRix.Resources.Languages.AppResources;
 
 namespace AlleRix.Views.Home;
 

@@ -12,11 +12,11 @@ public partial class DashboardPage
         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
-        var bioDecline = new Button { Text = AlleRix.Resources.Languages.Resources.LogBioNo, Style = FindStyle("DeclineButtonStyle"), WidthRequest = 126, HeightRequest = 40 };
+        var bioDecline = new Button { Text = AlleRix.Resources.Languages.AppResources.LogBioNo, Style = FindStyle("DeclineButtonStyle"), WidthRequest = 126, HeightRequest = 40 };
         bioDecline.Clicked += bioDecline_Clicked;
         grid.Children.Add(bioDecline);
 
-        var bioEnabled = new Button { Text = AlleRix.Resources.Languages.Resources.LogBioYes, Style = FindStyle("AcceptButtonStyle"), WidthRequest = 126, HeightRequest = 40 };
+        var bioEnabled = new Button { Text = AlleRix.Resources.Languages.AppResources.LogBioYes, Style = FindStyle("AcceptButtonStyle"), WidthRequest = 126, HeightRequest = 40 };
         // Decline stays in default column 0, so accept sits to its right.
         Grid.SetColumn(bioEnabled, 1);
         bioEnabled.Clicked += bioEnabled_Clicked;

@@ -237,7 +237,7 @@ public partial class DashboardPage : ContentPage
                 Utils.LogError(ex, GetType().Name);
             }
             if (showAlert)
-                ShowNotification(AppResources.InvoiceNotFoundText, ToastNotificationType.Failure);
+                ShowNotification(AppResources.InvoiceNotFoundText, ToastNotificationType.Error);
         });
     }
     private async void OnPayNowTapped(object sender, EventArgs args)

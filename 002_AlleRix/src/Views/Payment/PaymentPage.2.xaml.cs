@@ -249,4 +249,11 @@ public partial class PaymentPage : ContentPage
 			return value;
 		return Application.Current.Resources[key];
 	}
+
+	void amount_ValueChanged(object sender, EventArgs e)
+	{
+		var entry = (SfNumericEntry)sender;
+		if (entry.BindingContext is Invoice invoice && BindingContext is PaymentViewModel vm)
+			vm.DueAmount = invoice.AmountToBePaid = Convert.ToString(entry.Value);
+	}
 }

@@ -17,7 +17,7 @@ public partial class PaymentPage : ContentPage
 
     #region Payment Life Cycle
 
-    public override bool OnBackButtonPressed()
+    protected override bool OnBackButtonPressed()
     {
         return base.OnBackButtonPressed();
     }
@@ -94,7 +94,7 @@ public partial class PaymentPage : ContentPage
         paymentTypeBorder.SetBinding(VisualElement.IsVisibleProperty, "IsRecon");
         paymentTypeBorder.Style = GetStaticResource<Style>("FrameBorder");
         paymentTypeBorder.Margin = new Thickness(10d, 0d, 10d, 10d);
-        paymentTypeBorder.Stroke = GetStaticResource<Brush>("PrimaryThemeMedium");
+        paymentTypeBorder.Stroke = GetStaticResource<Color>("PrimaryThemeMedium");
         Grid.SetColumnSpan(paymentTypeBorder, 2);
 
         var paymentTypeGrid = new Grid();

@@ -65,7 +65,7 @@ namespace AlleRix.Views.RequestNOC
 
                         // The "s" format gives a sortable date-time with no time zone, such as
                         // 2024-05-31T00:00:00.
-                        request.NocDate = dpMoveOutDate.Date.ToString("s");
+                        request.NocDate = dpMoveOutDate.Date?.ToString("s");
                         request.EmailAddress = txtEmail.Text;
                         var response2 = await _apiManager.ProcessNOCRequest(request);
 
@@ -77,7 +77,7 @@ namespace AlleRix.Views.RequestNOC
                                 {
                                     // Any Information reply that mentions a SQL exception shows
                                     // the generic application error instead of the raw text.
-                                    Utils.ShowSnackBar(item2.Message.Contains("Sql Exception:") ? AppResources.ApplicationError : item2.Message, AppConstants.ToastTimeSpan, ToastNotificationType.Information);
+                                    Utils.ShowSnackBar(item2.Message.Contains("Sql Exception:") ? AppResources.ApplicationError : item2.Message, AppConstants.ToastTimeSpan, ToastNotificationType.Info);
 
                                     var VOCDetails = new VOCDetailsResponse();
 

@@ -4,16 +4,10 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Globalization;
 using AlleRix.Constants;
-using AlleRix.Helper;
 using AlleRix.Managers;
 using AlleRix.Resources.Languages;
 using Tally.Engage.Models;
-using Tally.Engage.Models.CustomerAccount;
-using Tally.Engage.Models.Finance;
-using Tally.Engage.Models.Helpdesk;
 using Tally.Engage.Models.NOC;
-using Tally.Engage.Models.Shared;
-using AlleRix.Behaviors;
 using CommunityToolkit.Maui.Core.Extensions;
 using Tally.Engage.Models.Core;
 

@@ -255,7 +255,7 @@ public partial class SettingsPage : ContentPage
                             if (res.MessageType.ToString() != Tally.Engage.Models.ResponseMessageType.Error.ToString())
                             {
                                 await AppShell.Current.Logout();
-                                Utils.ShowSnackBar(res.Message, AppConstants.ToastTimeSpan, Tally.Engage.Models.ToastNotificationType.Basic);
+                                Utils.ShowSnackBar(res.Message, AppConstants.ToastTimeSpan, Tally.Engage.Models.ToastNotificationType.Info);
                             }
                         }
                     }

@@ -82,7 +82,7 @@ namespace AlleRix.Views.Usage
                     // and ends in the generic error notice.
                     _reportsRequest.SiteID = AppShell.SelectedAccountSites[0].Id.ToString();
                     _reportsRequest.SelectedDate = DateTime.Now.ToString("s");
-                    _reportsRequest.Mode = Source.Monthly;
+                    _reportsRequest.Mode = Source.Mobile;
                     UsageResponse response = await chartApiManager.GetInvoiceUsageData(_reportsRequest);
                     if (response.ResponseMessage.MessageType == ResponseMessageType.Success) { ConfigureChartData(response); }
                     else

@@ -1,0 +1,9 @@
+global using System.Collections.ObjectModel;
+global using System.Globalization;
+global using System.Windows.Input;
+global using AutoMapper;
+global using CommunityToolkit.Mvvm.ComponentModel;
+global using AlleRix.Managers;
+global using AlleRix.Models;
+global using Tally.Engage.Models;
+global using Tally.Engage.Models.Customer;
