@@ -41,7 +41,9 @@ public partial class AppShell : Shell
         Routing.RegisterRoute("LoginPage/forgotpassword", typeof(ForgotPasswordPage));
         Routing.RegisterRoute("home/statementlist", typeof(StatementsListPage));
         Routing.RegisterRoute("home/managelinkedaccounts", typeof(ManageLinkedAccounts));
+        Routing.RegisterRoute("home/paylinkedaccounts", typeof(Views.Payment.PayLinkedAccountPage));
         Routing.RegisterRoute("settings/profile", typeof(MyProfilePage));
+        Routing.RegisterRoute("settings/changepassword", typeof(ChangePasswordPage));
         Routing.RegisterRoute("settings/managelinkedaccounts", typeof(ManageLinkedAccounts));
         Routing.RegisterRoute("settings/contactus", typeof(ContactUsPage));
 

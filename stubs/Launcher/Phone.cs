@@ -46,6 +46,7 @@ public sealed class Phone : IDisposable
         SetService(typeof(Microsoft.Maui.ApplicationModel.Launcher), "SetDefault", new PhoneLauncher());
         SetService(typeof(Microsoft.Maui.ApplicationModel.Communication.PhoneDialer), "SetDefault", new PhoneDialer());
         DispatcherProvider.SetCurrent(phone._ui);
+        DependencyService.RegisterSingleton<IFontNamedSizeService>(new FontSizes());
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)
             .Invoke(null, [new Func<bool>(() => !phone._ui.IsDispatchRequired), new Action<Action>(a => phone._ui.Dispatch(a))]);
 
@@ -237,6 +238,16 @@ public sealed class Phone : IDisposable
                 return answer == "cancel" ? sheet.Cancel : sheet.Buttons.FirstOrDefault(b => b.Contains(answer));
             }),
             _ => (services as IKeyedServiceProvider)?.GetKeyedService(serviceType, serviceKey)
+        };
+    }
+
+    /// <summary>The sizes the phone gives named font sizes (FontSize="Small" in XAML).</summary>
+    sealed class FontSizes : IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10, NamedSize.Small or NamedSize.Caption => 12, NamedSize.Medium or NamedSize.Body or NamedSize.Subtitle => 16,
+            NamedSize.Large => 22, NamedSize.Title => 24, _ => 14
         };
     }
 

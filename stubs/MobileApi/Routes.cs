@@ -117,7 +117,8 @@ static class Routes
         });
         api.MapGet("/customer-users/log-error/{method}/{**message}", (string method, string? message) =>
         {
-            s.Errors.Add(new LoggedError(method, message ?? ""));
+            // The server decodes the path except an escaped slash (%2F), which the message may hold.
+            s.Errors.Add(new LoggedError(method, message?.Replace("%2F", "/", StringComparison.OrdinalIgnoreCase) ?? ""));
             return V(ResponseMessageType.Information, "OK", "Logged.");
         });
 

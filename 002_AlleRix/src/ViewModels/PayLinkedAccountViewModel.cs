@@ -1,6 +1,7 @@
 namespace AlleRix.ViewModels;
 using System.Windows.Input;
 using AlleRix.Models;
+using AlleRix.Resources.Languages;
 
 partial class PayLinkedAccountViewModel : BaseViewModel
 {
@@ -18,6 +19,11 @@ partial class PayLinkedAccountViewModel : BaseViewModel
     /// </summary>
     public string TotalDueBalance = "0";
     public ICommand LoadAccountsCommand { get; }
+
+    /// <summary>
+    /// Set when the last payment request was refused; the page shows its message.
+    /// </summary>
+    public PaymentError Error { get; set; }
 
     public PayLinkedAccountViewModel()
     {
@@ -67,7 +73,7 @@ partial class PayLinkedAccountViewModel : BaseViewModel
                              };
                              // Summed as double; for example, 120.5 and 79.5 give 200, shown as
                              // "200 AED".
-                             TotalPayableAmount = TotalPayableAmount + account.TotalAmount;
+                             TotalPayableAmount = Math.Round(TotalPayableAmount + account.TotalAmount, 2);
                              LinkedAccounts.Add(AccountModel);
                          }
                          TotalDueBalance = TotalPayableAmount.ToString();
@@ -105,6 +111,40 @@ partial class PayLinkedAccountViewModel : BaseViewModel
     public void UpdateTotalAmountToPay()
     {
         TotalAmountToPay = GetTotalAmountToPay() + " AED";
+    }
+
+    /// <summary>
+    /// Sends one payment for the checked accounts and opens the gateway the server hands back; a
+    /// refusal is kept in Error.
+    /// </summary>
+    public async Task ProceedExecute()
+    {
+        await AppShell.ExecuteIfConnected(async () =>
+        {
+            var mapper = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, PaymentRequest>()).CreateMapper();
+            var request = mapper.Map<PaymentRequest>(AppShell.CurrentBaseModel());
+            request.Action = PaymentAction.Request;
+            request.Source = Source.Mobile;
+            request.MultiPay = "Y";
+            request.TotalAmount = GetTotalAmountToPay();
+            request.SubmissionFields = new SubmissionFields
+            {
+                Parameters = new Parameters
+                {
+                    Accounts = new Accounts
+                    {
+                        Account = LinkedAccounts.Where(a => a.IsSelected)
+                            .Select(a => new PaymentRequestAccount { LinkedPartyId = a.AccountId, Amount = a.AmountToPay }).ToList()
+                    }
+                }
+            };
+
+            var response = await new PaymentsApiManager().ProcessPaymentRequest(Gateway.CCAvenue, Source.Mobile, request);
+            if (!string.IsNullOrEmpty(response?.FormUrl))
+                await Browser.Default.OpenAsync(response.FormUrl, BrowserLaunchMode.SystemPreferred);
+            else
+                Error = new PaymentError { ErrorMessage = response?.Message ?? AppResources.ExceptionDesc };
+        });
     }
 
     private string GetTotalAmountToPay()

@@ -31,6 +31,8 @@ public partial class DashboardPage : ContentPage
     public DashboardPage()
     {
         InitializeComponent();
+        alertWithIcon.ContentTemplate = new DataTemplate(new ht().LoadDataTemplate);
+        alertWithIcon.FooterTemplate = new DataTemplate(LoadDataTemplate);
         Loaded += OnLoaded;
         CustomBrushes = new List<Brush> { new SolidColorBrush(Color.FromRgb(0, 166, 182)) };
     }
@@ -42,7 +44,7 @@ public partial class DashboardPage : ContentPage
             {
                 var isAvailable = await Current.IsAvailableAsync(false);
                 var bpstr = await SecureStorage.Default.GetAsync("biometric_enabled");
-                var bioConfirmation = bpstr != null && Convert.ToBoolean(bpstr);
+                var bioConfirmation = bpstr != null;
                 if (isAvailable && !bioConfirmation)
                     alertWithIcon.Show();
             }
@@ -212,7 +214,7 @@ public partial class DashboardPage : ContentPage
     private async void bioDecline_Clicked(object sender, EventArgs e)
     {
         // Storing "False" makes later loads skip the prompt, because OnLoaded shows it only when
-        // the flag is missing or false and fingerprint hardware is available.
+        // the flag is missing and fingerprint hardware is available.
         await SecureStorage.Default.SetAsync("biometric_enabled", "False");
         AppShell.HidePopup = true;
         alertWithIcon.IsOpen = false;

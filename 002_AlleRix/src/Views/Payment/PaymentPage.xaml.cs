@@ -24,7 +24,14 @@ public partial class PaymentPage : ContentPage
     public PaymentPage()
 	{
 		InitializeComponent();
+		BindingContext = new PaymentViewModel();
 	}
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        await ((PaymentViewModel)BindingContext).GetPaymentInfo();
+    }
     #endregion
 
     #region Layout
@@ -233,9 +240,11 @@ public partial class PaymentPage : ContentPage
         InnerActivityIndicator.IsVisible = false;
     }
 
-    private void OnpaymenttypeCheckedChanged(object sender, CheckedChangedEventArgs e)
+    private async void OnpaymenttypeCheckedChanged(object sender, CheckedChangedEventArgs e)
     {
         RadioButton selectedButton = (RadioButton)sender;
+        if (e.Value && BindingContext is PaymentViewModel viewModel)
+            await viewModel.UpdatePaymentMessage(selectedButton.Value.ToString());
 
         if(selectedButton.Value.ToString() == "Next")
         {

@@ -169,6 +169,7 @@ public partial class RequestNOC : ContentPage
 			FontSize = (double)new OnIdiom<double> { Phone = 12, Tablet = 13 }
 		};
 		switchEFTBeneficiaryApproved = new Switch { HorizontalOptions = LayoutOptions.EndAndExpand, IsToggled = false };
+		switchEFTBeneficiaryApproved.Toggled += OnBeneficiaryApprovedChange;
 
 		var beneficiaryApprovedGrid = new Grid
 		{

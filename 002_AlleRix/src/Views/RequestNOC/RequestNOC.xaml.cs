@@ -45,6 +45,7 @@ public partial class RequestNOC : ContentPage
                 IEnumerable<LookupValueDisplay> result = await lookupApiManager.GetLookupDetails(AppConstants.LookupCodes.Banks);
                 BankList = result.ToObservableCollection();
                 pickerEFTBankName.ItemsSource = BankList;
+                EFTBeneficiaryIsBillingValidator.CompareValue = await GetBillingContactName();
                 await ValidateNOCExpiryDate();
             }
             catch (Exception ex)
@@ -216,6 +217,8 @@ public partial class RequestNOC : ContentPage
 
     private async void SubmitForm(object sender, EventArgs e)
     {
+        // Untouched fields' validators still report valid until refreshed.
+        RefreshValidations();
         if (ValidateFields)
         {
             OnIsBusy(true);
@@ -224,7 +227,7 @@ public partial class RequestNOC : ContentPage
 
             await AppShell.ExecuteIfConnected(async () =>
             {
-                Debug.WriteLine("------------------------- Executed Request Start ---------------------------");
+                await UpdateContact();
             });
 
         }

@@ -1,0 +1,192 @@
+using AlleRix.Resources.Languages;
+using AlleRix.Views.Account;
+using AlleRix.Views.Home;
+using AlleRix.Views.Setting;
+using Syncfusion.Maui.Popup;
+
+namespace AlleRix.Tests;
+
+[Collection("app")]
+public class SettingsTests
+{
+    /// <summary>Signs demo in, lets the dashboard load, then opens the Settings tab and waits for its load.</summary>
+    static Session OnSettings()
+    {
+        var session = new Session();
+        session.SignIn();
+        GoToSettings(session.Phone);
+        return session;
+    }
+
+    static void GoToSettings(PhoneHost.Phone phone)
+    {
+        phone.WaitUntil(() => phone.Page is DashboardPage);
+        phone.WaitUntil(() => phone.Text("lblAccountNumberValue")?.Contains("300100101") == true);
+        phone.Run(() => Shell.Current.GoToAsync("//settings"));
+        phone.WaitUntil(() => phone.Page is SettingsPage);
+        phone.WaitUntil(() => phone.Text("lblAccountName") == "Dana Mansour");
+    }
+
+    [Fact]
+    public void ContactUsOpensTheServersDetailsAndSendsAnEnquiry()
+    {
+        using var session = OnSettings();
+        var phone = session.Phone;
+        phone.Tap("Contact Us");
+        phone.WaitUntil(() => phone.Page is ContactUsPage);
+        phone.WaitUntil(() => phone.Find<Picker>("pickerEnquiry")?.SelectedItem != null);
+        Assert.Equal(["BILL", "SUPPLY", "METER", "OTHER"], phone.Run(() => phone.Find<Picker>("pickerEnquiry").ItemsSource.Cast<Tally.Engage.Models.Core.LookupValueDisplay>().Select(l => l.Code)));
+        Assert.Equal(0, phone.Run(() => phone.Find<Picker>("pickerEnquiry").SelectedIndex));
+
+        phone.Tap("borderEmail");
+        phone.WaitFor("[browser] mailto:care@example.com");
+        phone.Tap("borderWebsite");
+        phone.WaitFor("[browser] http://www.example.com/");
+        // MAUI can't answer the phone permission on this host: the step is noted and the app stays up.
+        phone.Tap("borderCall");
+        phone.WaitFor("[error] Utils:");
+        Assert.IsType<ContactUsPage>(phone.Page);
+        Assert.DoesNotContain(phone.Screen, l => l.StartsWith("[dialer]") || l.StartsWith("[crash]"));
+
+        phone.Tap("btnSubmit");
+        phone.WaitFor("[snackbar] " + AppResources.RequiredFieldsDesc);
+        Assert.Empty(session.State.ServiceRequests);
+        phone.Type("editorDescription", "The meter was not read this month.");
+        phone.Tap("btnSubmit");
+        phone.WaitFor("[snackbar] Your request SR-1001 has been received.");
+        var request = Assert.Single(session.State.ServiceRequests);
+        Assert.Equal(("BILL", "The meter was not read this month.", "Y", "1001"), (request.RequestType, request.RequestBody, request.EmailCustCopy, request.PartyId));
+        Assert.Equal("", phone.Text("editorDescription"));
+    }
+
+    [Fact]
+    public void ARefusedEnquiryShowsTheServersMessageAndKeepsTheDescription()
+    {
+        using var session = OnSettings();
+        var phone = session.Phone;
+        phone.Tap("Contact Us");
+        phone.WaitUntil(() => phone.Page is ContactUsPage);
+        phone.WaitUntil(() => phone.Find<Picker>("pickerEnquiry")?.SelectedItem != null);
+        phone.Run(() => phone.Find<Picker>("pickerEnquiry").SelectedIndex = -1);
+        phone.Type("editorDescription", "No type chosen.");
+        phone.Tap("btnSubmit");
+        phone.WaitFor("[snackbar] Choose the type of your request.");
+        Assert.Equal("No type chosen.", phone.Text("editorDescription"));
+        Assert.Empty(session.State.ServiceRequests);
+    }
+
+    [Fact]
+    public void AChosenLanguageIsKeptAndTheAppStartsInItNextTime()
+    {
+        using var session = OnSettings();
+        try
+        {
+            var shell = session.Phone.Run(() => Application.Current.MainPage);
+            session.Phone.Answer("ar-AE");
+            session.Phone.Tap("Language");
+            session.Phone.WaitFor("[sheet] Choose Language: English (en-GB) | العربية (ar-AE) [Cancel]");
+            session.Phone.WaitUntil(() => Application.Current.MainPage != shell && session.Phone.Page is LoginPage);
+            Assert.Equal(("ar-AE", "ar-AE", "ar-AE"), session.Phone.Run(() => (AppResources.Culture.Name, Settings.CustomLanguageCode, AppShell.LanguageCode)));
+
+            AppResources.Culture = null;
+            session.Restart();
+            session.Phone.WaitFor("[page] LoginPage");
+            Assert.Equal(("ar-AE", "ar-AE"), session.Phone.Run(() => (AppResources.Culture.Name, AppShell.LanguageCode)));
+        }
+        finally
+        {
+            // Other tests of this process find the language as before any start.
+            (AppResources.Culture, AppShell.LanguageCode) = (null, null);
+        }
+    }
+
+    [Fact]
+    public void TheLanguageInUseOrCancelRebuildsNothing()
+    {
+        using var session = OnSettings();
+        var shell = session.Phone.Run(() => Application.Current.MainPage);
+        session.Phone.Answer("en-GB");
+        session.Phone.Tap("Language");
+        session.Phone.WaitFor("[sheet] Choose Language");
+        session.Phone.Answer("cancel");
+        session.Phone.Tap("Language");
+        session.Phone.WaitUntil(() => session.Phone.Screen.Count(l => l.StartsWith("[sheet] Choose Language")) == 2);
+        Thread.Sleep(300);
+        Assert.Same(shell, session.Phone.Run(() => Application.Current.MainPage));
+        Assert.Equal(("en-GB", ""), session.Phone.Run(() => (AppResources.Culture.Name, Settings.CustomLanguageCode)));
+    }
+
+    [Fact]
+    public void DeregisteringTheDeviceSignsOutWithTheServersMessage()
+    {
+        using var session = OnSettings();
+        session.Phone.Answer("accept");
+        session.Phone.Tap("Deregister this device");
+        session.Phone.WaitFor("[dialog] " + AppResources.DeregisterDeviceHeading);
+        session.Phone.WaitFor("[snackbar] This device has been deregistered.");
+        session.Phone.WaitUntil(() => session.Phone.Page is LoginPage);
+        var deregistration = Assert.Single(session.State.Deregistrations);
+        Assert.Equal((session.Phone.Run(() => Settings.DeviceReference), "N", "1001"), (deregistration.DeviceRef, deregistration.Active, deregistration.PartyId));
+        Assert.All(session.State.Tokens, t => Assert.True(t.Revoked));
+    }
+
+    [Fact]
+    public void DeregisteringDeclinedOrOfflineSendsNothing()
+    {
+        using var session = OnSettings();
+        session.Phone.Answer("cancel");
+        session.Phone.Tap("Deregister this device");
+        session.Phone.WaitFor("[dialog] " + AppResources.DeregisterDeviceHeading);
+        try
+        {
+            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", "true");
+            session.Phone.Answer("accept");
+            session.Phone.Tap("Deregister this device");
+            session.Phone.WaitFor("[snackbar] " + AppResources.NoInternetConnectionText);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", null);
+        }
+        Assert.Empty(session.State.Deregistrations);
+        Assert.IsType<SettingsPage>(session.Phone.Page);
+    }
+
+    [Fact]
+    public void LogOffKeepsTheFingerprintSignInAndSignOutClearsIt()
+    {
+        AppShell.HidePopup = false; // as in a new app process
+        using var session = new Session();
+        var phone = session.Phone;
+        session.SignIn();
+        phone.WaitUntil(() => phone.Page is DashboardPage);
+        phone.WaitUntil(() => phone.Find<SfPopup>("alertWithIcon").IsVisible);
+        phone.Tap(AppResources.LogBioYes);
+        phone.WaitFor("[snackbar] " + AppResources.BiometricsConfirmation);
+        GoToSettings(phone);
+
+        phone.Answer("accept");
+        phone.Run(() => ((IButtonController)((IVisualTreeElement)phone.Page).GetVisualTreeDescendants().OfType<ImageButton>().Single()).SendClicked());
+        phone.WaitFor("[dialog] Log Off");
+        phone.WaitUntil(() => phone.Page is LoggedInPage);
+
+        phone.Tap("btnAuthenticate");
+        GoToSettings(phone);
+        phone.Answer("accept");
+        phone.Tap(AppResources.SignOutText);
+        phone.WaitFor("[dialog] Sign Out");
+        phone.WaitUntil(() => phone.Page is LoginPage);
+        Assert.Null(phone.Run(() => SecureStorage.Default.GetAsync("biometric_enabled").Result));
+        Assert.All(session.State.Tokens, t => Assert.True(t.Revoked));
+    }
+
+    [Fact]
+    public void TermsAndPrivacyOpenTheirAddresses()
+    {
+        using var session = OnSettings();
+        session.Phone.Tap(AppResources.TermsText);
+        session.Phone.WaitFor("[browser] https://www.example.com/terms");
+        session.Phone.Tap(AppResources.PrivacyPolicyText);
+        session.Phone.WaitFor("[browser] https://www.example.com/privacy");
+    }
+}
