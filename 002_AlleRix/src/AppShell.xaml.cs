@@ -26,13 +26,11 @@ public partial class AppShell : Shell
     public static User CurrentUser { get; set; }
     public static List<CustomerAccount> CustomerAccounts { get; set; } = new();
     public static List<Site> SelectedAccountSites { get; set; } = new();
-    public static MobileConfigurations MobileConfiguration { get; } = new();
+    public static MobileConfigurations MobileConfiguration { get; private set; } = new();
     public static bool IsAuthenticated { get; set; }
     public static bool HasSessionExpired { get; set; }
     public static bool HidePopup { get; set; }
     public static string LanguageCode { get; set; }
-
-    private static readonly string[] BiometricKeys = { "biometric_enabled", "biometric_partyid", "biometric_partycode", "auth_token" };
 
     public AppShell()
     {
@@ -47,8 +45,13 @@ public partial class AppShell : Shell
         Routing.RegisterRoute("settings/managelinkedaccounts", typeof(ManageLinkedAccounts));
         Routing.RegisterRoute("settings/contactus", typeof(ContactUsPage));
 
-        // A saved fingerprint sign-in opens the welcome-back page.
-        if (SecureStorage.Default.GetAsync("biometric_enabled").Result == "True"
+        // A shell rebuilt while signed in (a new language) stays in the signed-in app; otherwise a
+        // saved fingerprint sign-in opens the welcome-back page.
+        if (IsAuthenticated)
+        {
+            CurrentItem = signedInTabs;
+        }
+        else if (SecureStorage.Default.GetAsync("biometric_enabled").Result == "True"
             && !string.IsNullOrEmpty(SecureStorage.Default.GetAsync("biometric_partycode").Result))
         {
             CurrentItem = loggedInItem;
@@ -140,7 +143,7 @@ public partial class AppShell : Shell
 
     private static void ForgetBiometrics()
     {
-        foreach (var key in BiometricKeys)
+        foreach (var key in new[] { "biometric_enabled", "biometric_partyid", "biometric_partycode", "auth_token" })
             SecureStorage.Default.Remove(key);
     }
 }

@@ -52,6 +52,7 @@ public sealed class Phone : IDisposable
 
         phone.Run(() =>
         {
+            NewProcess(typeof(MainApplication).Assembly);
             new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
             var activity = new MainActivity();
             activity.PerformCreate(new Android.OS.Bundle());
@@ -65,6 +66,22 @@ public sealed class Phone : IDisposable
         });
         phone._ui.StartTimer(TimeSpan.FromMilliseconds(50), phone.Refresh);
         return phone;
+    }
+
+    static Dictionary<FieldInfo, object> _initialState;
+
+    /// <summary>
+    /// A start is a new process for the app: its static state is as it was first, with objects
+    /// its initializers made made anew. Read-only statics never change and are left alone.
+    /// </summary>
+    static void NewProcess(Assembly app)
+    {
+        _initialState ??= app.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly)
+            .ToDictionary(f => f, f => f.GetValue(null));
+        foreach (var (field, value) in _initialState)
+            field.SetValue(null, value?.GetType().GetConstructor(System.Type.EmptyTypes) is ConstructorInfo make && value is not string ? make.Invoke(null) : value);
     }
 
     static void SetService(Type type, string setter, object service) =>

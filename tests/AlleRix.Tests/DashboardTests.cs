@@ -12,11 +12,9 @@ namespace AlleRix.Tests;
 
 /// <summary>Dashboard, the fingerprint offer, view invoice, statements and usage, run from sign-in.</summary>
 [Collection("app")]
-public class DashboardTests : IDisposable
+public class DashboardTests
 {
     // Each test is a new start of the app, which offers fingerprint sign-in again.
-    public DashboardTests() => AppShell.HidePopup = false;
-    public void Dispose() => AppShell.HidePopup = false;
 
     static Session Dashboard(Action<ServerState> before = null, string login = "demo", string password = "Demo@1234", int? tokenSeconds = null)
     {
@@ -106,13 +104,10 @@ public class DashboardTests : IDisposable
         phone.WaitUntil(() => !OfferOpen(phone));
         Assert.Equal("False", Stored(phone, "biometric_enabled"));
 
-        var dashboard = phone.Page;
-        phone.Answer("accept");
-        phone.Run(() => phone.Page.SendBackButtonPressed());
-        phone.WaitUntil(() => phone.Page is LoginPage);
+        session.Restart();
         session.SignIn();
-        phone.WaitUntil(() => phone.Page is DashboardPage d && d != dashboard && phone.Text("lblAccountNameValue") == "Dana Mansour");
-        Assert.False(OfferOpen(phone));
+        session.Phone.WaitUntil(() => session.Phone.Page is DashboardPage && session.Phone.Text("lblAccountNameValue") == "Dana Mansour");
+        Assert.False(OfferOpen(session.Phone));
     }
 
     [Fact]

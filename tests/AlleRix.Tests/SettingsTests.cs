@@ -79,25 +79,16 @@ public class SettingsTests
     public void AChosenLanguageIsKeptAndTheAppStartsInItNextTime()
     {
         using var session = OnSettings();
-        try
-        {
-            var shell = session.Phone.Run(() => Application.Current.MainPage);
-            session.Phone.Answer("ar-AE");
-            session.Phone.Tap("Language");
-            session.Phone.WaitFor("[sheet] Choose Language: English (en-GB) | العربية (ar-AE) [Cancel]");
-            session.Phone.WaitUntil(() => Application.Current.MainPage != shell && session.Phone.Page is LoginPage);
-            Assert.Equal(("ar-AE", "ar-AE", "ar-AE"), session.Phone.Run(() => (AppResources.Culture.Name, Settings.CustomLanguageCode, AppShell.LanguageCode)));
+        var shell = session.Phone.Run(() => Application.Current.MainPage);
+        session.Phone.Answer("ar-AE");
+        session.Phone.Tap("Language");
+        session.Phone.WaitFor("[sheet] Choose Language: English (en-GB) | العربية (ar-AE) [Cancel]");
+        session.Phone.WaitUntil(() => Application.Current.MainPage != shell && session.Phone.Page is DashboardPage);
+        Assert.Equal(("ar-AE", "ar-AE", "ar-AE"), session.Phone.Run(() => (AppResources.Culture.Name, Settings.CustomLanguageCode, AppShell.LanguageCode)));
 
-            AppResources.Culture = null;
-            session.Restart();
-            session.Phone.WaitFor("[page] LoginPage");
-            Assert.Equal(("ar-AE", "ar-AE"), session.Phone.Run(() => (AppResources.Culture.Name, AppShell.LanguageCode)));
-        }
-        finally
-        {
-            // Other tests of this process find the language as before any start.
-            (AppResources.Culture, AppShell.LanguageCode) = (null, null);
-        }
+        session.Restart();
+        session.Phone.WaitFor("[page] LoginPage");
+        Assert.Equal(("ar-AE", "ar-AE"), session.Phone.Run(() => (AppResources.Culture.Name, AppShell.LanguageCode)));
     }
 
     [Fact]
@@ -155,7 +146,6 @@ public class SettingsTests
     [Fact]
     public void LogOffKeepsTheFingerprintSignInAndSignOutClearsIt()
     {
-        AppShell.HidePopup = false; // as in a new app process
         using var session = new Session();
         var phone = session.Phone;
         session.SignIn();

@@ -10,11 +10,8 @@ using Tally.Engage.Models;
 namespace AlleRix.Tests;
 
 [Collection("app")]
-public class SignInTests : IDisposable
+public class SignInTests
 {
-    // A real restart offers fingerprint sign-in again; the runs here share the process's statics.
-    public void Dispose() => AppShell.HidePopup = false;
-
     static string Secure(string key) => SecureStorage.Default.GetAsync(key).Result;
 
     static void Setting(string name, string value) => Environment.SetEnvironmentVariable(name, value);
