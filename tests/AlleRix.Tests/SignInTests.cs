@@ -52,6 +52,8 @@ public class SignInTests
         Assert.Equal(issued.Refresh, Secure("refresh_token"));
         Assert.Equal("300100101", Settings.SelectedAccount);
         Assert.DoesNotContain(s.Phone.Screen, l => l.StartsWith("[dialog]"));
+        s.Phone.WaitUntil(() => s.Phone.Text("lblAccountNumberValue")?.Contains("300100101") == true);
+        Assert.Equal("Dana Mansour", s.Phone.Text("lblAccountNameValue"));
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 namespace AlleRix.ViewModels;
 using System.Windows.Input;
 using AlleRix.Models;
-using AlleRix.Resources.Languages;
 
 partial class PayLinkedAccountViewModel : BaseViewModel
 {
@@ -119,12 +118,8 @@ partial class PayLinkedAccountViewModel : BaseViewModel
     /// </summary>
     public async Task ProceedExecute()
     {
-        await AppShell.ExecuteIfConnected(async () =>
+        await AppShell.ExecuteIfConnected(async () => Error = await PaymentViewModel.Pay(request =>
         {
-            var mapper = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, PaymentRequest>()).CreateMapper();
-            var request = mapper.Map<PaymentRequest>(AppShell.CurrentBaseModel());
-            request.Action = PaymentAction.Request;
-            request.Source = Source.Mobile;
             request.MultiPay = "Y";
             request.TotalAmount = GetTotalAmountToPay();
             request.SubmissionFields = new SubmissionFields
@@ -138,13 +133,7 @@ partial class PayLinkedAccountViewModel : BaseViewModel
                     }
                 }
             };
-
-            var response = await new PaymentsApiManager().ProcessPaymentRequest(Gateway.CCAvenue, Source.Mobile, request);
-            if (!string.IsNullOrEmpty(response?.FormUrl))
-                await Browser.Default.OpenAsync(response.FormUrl, BrowserLaunchMode.SystemPreferred);
-            else
-                Error = new PaymentError { ErrorMessage = response?.Message ?? AppResources.ExceptionDesc };
-        });
+        }));
     }
 
     private string GetTotalAmountToPay()

@@ -292,12 +292,8 @@ public class PaymentViewModel : BaseViewModel
     /// </summary>
     public async Task ProceedExecute()
     {
-        await AppShell.ExecuteIfConnected(async () =>
+        await AppShell.ExecuteIfConnected(async () => Error = await Pay(request =>
         {
-            var mapper = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, PaymentRequest>()).CreateMapper();
-            var request = mapper.Map<PaymentRequest>(AppShell.CurrentBaseModel());
-            request.Action = PaymentAction.Request;
-            request.Source = Source.Mobile;
             request.Amount = PaymentItems[0].AmountToBePaid;
             request.TotalAmount = PaymentItems[0].AmountToBePaid;
             if (IsAfterHours)
@@ -305,13 +301,27 @@ public class PaymentViewModel : BaseViewModel
                 request.Premium = "Y";
                 request.PremiumFee = PremiumFeeDetails.Result.ChargeAmount.ToString("0.00", CultureInfo.InvariantCulture);
             }
+        }));
+    }
 
-            var response = await _apiManager.ProcessPaymentRequest(Gateway.CCAvenue, Source.Mobile, request);
-            if (!string.IsNullOrEmpty(response?.FormUrl))
-                await Browser.Default.OpenAsync(response.FormUrl, BrowserLaunchMode.SystemPreferred);
-            else
-                Error = new PaymentError { ErrorMessage = response?.Message ?? AppResources.ExceptionDesc };
-        });
+    /// <summary>
+    /// Maps the base model to a payment request as the other requests are mapped, lets the caller
+    /// fill in what is paid, sends it and opens the gateway the server hands back. Gives the
+    /// refusal, or null.
+    /// </summary>
+    internal static async Task<PaymentError> Pay(Action<PaymentRequest> fill)
+    {
+        var mapper = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, PaymentRequest>()).CreateMapper();
+        var request = mapper.Map<PaymentRequest>(AppShell.CurrentBaseModel());
+        request.Action = PaymentAction.Request;
+        request.Source = Source.Mobile;
+        fill(request);
+
+        var response = await new PaymentsApiManager().ProcessPaymentRequest(Gateway.CCAvenue, Source.Mobile, request);
+        if (string.IsNullOrEmpty(response?.FormUrl))
+            return new PaymentError { ErrorMessage = response?.Message ?? AppResources.ExceptionDesc };
+        await Browser.Default.OpenAsync(response.FormUrl, BrowserLaunchMode.SystemPreferred);
+        return null;
     }
     #endregion Methods
 }
