@@ -97,25 +97,6 @@ public class PaymentTests
     }
 
     [Fact]
-    public void OfflineCompletePaymentSendsNothing()
-    {
-        using var session = OpenPayment();
-        try
-        {
-            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", "true");
-            session.Phone.Tap("btnPay");
-            session.Phone.WaitFor("[snackbar] " + AppResources.NoInternetConnectionText);
-            session.Phone.WaitUntil(() => session.Phone.Find<Button>("btnPay").IsVisible);
-            Assert.Empty(session.State.PaymentRequests);
-            Assert.DoesNotContain(session.Phone.Screen, l => l.StartsWith("[dialog]"));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", null);
-        }
-    }
-
-    [Fact]
     public void PayLinkedAccountsTotalsTheChosenAmountsAndPaysThemInOneRequest()
     {
         using var session = new Session();

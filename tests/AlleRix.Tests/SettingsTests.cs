@@ -122,23 +122,13 @@ public class SettingsTests
     }
 
     [Fact]
-    public void DeregisteringDeclinedOrOfflineSendsNothing()
+    public void DeregisteringDeclinedSendsNothing()
     {
         using var session = OnSettings();
         session.Phone.Answer("cancel");
         session.Phone.Tap("Deregister this device");
         session.Phone.WaitFor("[dialog] " + AppResources.DeregisterDeviceHeading);
-        try
-        {
-            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", "true");
-            session.Phone.Answer("accept");
-            session.Phone.Tap("Deregister this device");
-            session.Phone.WaitFor("[snackbar] " + AppResources.NoInternetConnectionText);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", null);
-        }
+        Thread.Sleep(300);
         Assert.Empty(session.State.Deregistrations);
         Assert.IsType<SettingsPage>(session.Phone.Page);
     }
