@@ -1,4 +1,3 @@
-using System.Reflection;
 using AlleRix.Constants;
 using AlleRix.Managers;
 using Microsoft.Maui.Controls;
@@ -25,8 +24,8 @@ public class SignInTests
     static void SaveFingerprintSignIn(Session s)
     {
         s.Phone.WaitFor("[page] DashboardPage");
-        s.Phone.Run(() => s.Phone.Page.GetType().GetMethod("bioEnabled_Clicked", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(s.Phone.Page, [null, EventArgs.Empty]));
+        s.Phone.WaitUntil(() => s.Phone.Find<Syncfusion.Maui.Popup.SfPopup>("alertWithIcon").IsVisible);
+        s.Phone.Tap(AlleRix.Resources.Languages.AppResources.LogBioYes);
         s.Phone.WaitFor("[snackbar] Fingerprint login has been enabled.");
         s.Restart();
         s.Phone.WaitFor("[page] LoggedInPage");
