@@ -81,8 +81,9 @@ namespace AlleRix
         }
 
         /// <summary>
-        /// Asks for the phone permission when it is not granted yet. A platform that cannot answer
-        /// gives Unknown, and the app goes on.
+        /// Asks for the phone permission when it is not granted yet. A platform with no phone
+        /// permission to ask for (MAUI throws NotImplementedException there) counts as granted, as
+        /// the dialer needs none; one that cannot answer otherwise gives Unknown.
         /// </summary>
         public static async Task<PermissionStatus> CheckPhonePermissions()
         {
@@ -90,6 +91,10 @@ namespace AlleRix
             {
                 var status = await Permissions.CheckStatusAsync<Permissions.Phone>();
                 return status == PermissionStatus.Granted ? status : await Permissions.RequestAsync<Permissions.Phone>();
+            }
+            catch (NotImplementedException)
+            {
+                return PermissionStatus.Granted;
             }
             catch (Exception exception)
             {

@@ -42,11 +42,15 @@ public class SettingsTests
         phone.WaitFor("[browser] mailto:care@example.com");
         phone.Tap("borderWebsite");
         phone.WaitFor("[browser] http://www.example.com/");
-        // MAUI can't answer the phone permission on this host: the step is noted and the app stays up.
+        phone.Answer("accept");
         phone.Tap("borderCall");
-        phone.WaitFor("[error] Utils:");
-        Assert.IsType<ContactUsPage>(phone.Page);
-        Assert.DoesNotContain(phone.Screen, l => l.StartsWith("[dialer]") || l.StartsWith("[crash]"));
+        phone.WaitFor("[dialog] Dial Number: Call +971 4 555 0100? [Yes] [No]");
+        phone.WaitFor("[dialer] +971 4 555 0100");
+        phone.Answer("cancel");
+        phone.Tap("borderCall");
+        phone.WaitUntil(() => phone.Screen.Count(l => l.StartsWith("[dialog] Dial Number")) == 2);
+        Thread.Sleep(300);
+        Assert.Single(phone.Screen, l => l.StartsWith("[dialer]"));
 
         phone.Tap("btnSubmit");
         phone.WaitFor("[snackbar] " + AppResources.RequiredFieldsDesc);
