@@ -93,6 +93,7 @@ public class SettingsTests
         session.Restart();
         session.Phone.WaitFor("[page] LoginPage");
         Assert.Equal(("ar-AE", "ar-AE"), session.Phone.Run(() => (AppResources.Culture.Name, AppShell.LanguageCode)));
+        Assert.Equal("تسجيل الدخول", session.Phone.Text("btnAuthenticate"));
     }
 
     [Fact]
