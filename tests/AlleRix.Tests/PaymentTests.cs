@@ -55,10 +55,21 @@ public class PaymentTests
         phone.WaitUntil(() => phone.Text("lblMainAmountDueValue") == "468.20");
         Assert.Throws<InvalidOperationException>(() => phone.Find<Label>(premium));
 
+        // Coming back reloads from the first state: next day, plain balance, no premium.
+        phone.Tap("rbAfter");
+        phone.WaitUntil(() => phone.Text("lblMainAmountDueValue") == "618.20");
+        phone.Run(() => Shell.Current.GoToAsync("//main/home"));
+        phone.WaitUntil(() => phone.Page is Views.Home.DashboardPage);
+        phone.Run(() => Shell.Current.GoToAsync("//main/payment"));
+        phone.WaitUntil(() => phone.Page is Views.Payment.PaymentPage && phone.Text("lblMainAmountDueValue") == "468.20");
+        Thread.Sleep(300);
+        Assert.Equal(("468.20", true, false), phone.Run(() => (phone.Text("lblMainAmountDueValue"), phone.Find<RadioButton>("rbNext").IsChecked, ((ViewModels.PaymentViewModel)phone.Page.BindingContext).IsAfterHours)));
+        Assert.Throws<InvalidOperationException>(() => phone.Find<Label>(premium));
+
         phone.Tap("rbAfter");
         phone.WaitUntil(() => phone.Text("lblMainAmountDueValue") == "618.20");
         TypeAmount(phone, 500);
-        Assert.Equal("500", phone.Text("lblMainAmountDueValue"));
+        Assert.Equal("500.00", phone.Text("lblMainAmountDueValue"));
         phone.Tap("btnPay");
         Assert.Contains("/gateway/PAY", phone.WaitFor("[browser]"));
         var order = Assert.Single(session.State.PaymentRequests);

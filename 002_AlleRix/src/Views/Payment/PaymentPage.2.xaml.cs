@@ -254,6 +254,6 @@ public partial class PaymentPage : ContentPage
 	{
 		var entry = (SfNumericEntry)sender;
 		if (entry.BindingContext is Invoice invoice && BindingContext is PaymentViewModel vm)
-			vm.DueAmount = invoice.AmountToBePaid = Convert.ToString(entry.Value);
+			vm.DueAmount = invoice.AmountToBePaid = entry.Value?.ToString("n") ?? "";
 	}
 }

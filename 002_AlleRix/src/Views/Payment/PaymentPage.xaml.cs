@@ -30,6 +30,8 @@ public partial class PaymentPage : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        // The reload starts from the page's first state: the next-day option, no premium.
+        rbNext.IsChecked = true;
         await ((PaymentViewModel)BindingContext).GetPaymentInfo();
     }
     #endregion
