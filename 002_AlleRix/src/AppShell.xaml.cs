@@ -107,10 +107,11 @@ public partial class AppShell : Shell
 
     /// <summary>
     /// Loads what the pages after sign-in read: the accounts, their sites, the configuration and
-    /// the linked accounts.
+    /// the linked accounts, and forgets the last user's billing contact name.
     /// </summary>
     public async Task OnSuccessfulLogin()
     {
+        Settings.BillingContactName = string.Empty;
         var accountManager = new CustomerAccountApiManager();
         var model = CurrentBaseModel();
         CustomerAccounts = (await accountManager.GetCustomerAccounts(model))?.ToList() ?? new();

@@ -13,9 +13,9 @@ public class NocTests
     {
         var phone = session.Phone;
         session.SignIn(login, password);
-        phone.WaitFor("[page] DashboardPage");
+        phone.WaitUntil(() => phone.Page is Views.Home.DashboardPage);
         phone.Run(() => { Shell.Current.GoToAsync("//noc"); });
-        phone.WaitFor("[page] RequestNOC");
+        phone.WaitUntil(() => phone.Page is RequestNOC);
         phone.WaitUntil(() => !phone.Find<DatePicker>("dpMoveOutDate").IsEnabled && (login != "demo" || Button(phone).IsEnabled));
         return phone;
     }
@@ -53,6 +53,19 @@ public class NocTests
         // Back on the page, the pending request disables the button.
         phone.Run(() => { Shell.Current.Navigation.PopAsync(); });
         phone.WaitUntil(() => phone.Page is RequestNOC && !Button(phone).IsEnabled && Button(phone).Text == "Request NOC");
+
+        // After demo signs out, omar's page compares with omar's own billing contact.
+        phone.Run(() => Shell.Current.GoToAsync("//settings"));
+        phone.WaitFor("[page] SettingsPage");
+        phone.Answer("accept");
+        phone.Tap("Sign Out");
+        phone.WaitUntil(() => phone.Page is Views.Account.LoginPage);
+        phone = OpenNoc(session, "omar", "Omar@5678");
+        phone.WaitUntil(() => Button(phone).IsEnabled && !string.IsNullOrEmpty(phone.Find<CompareStringBehavior>("EFTBeneficiaryIsBillingValidator").CompareValue));
+        FillBank(phone, "Omar Haddad");
+        phone.Tap("btnRequestNOC");
+        phone.WaitUntil(() => session.State.NocRequests.Count == 2);
+        Assert.Equal(("1003", "Omar Haddad"), (session.State.NocRequests[1].PartyId, session.State.EftDetails[1].EFTBeneficiary));
     }
 
     [Fact]

@@ -138,8 +138,9 @@ public partial class RequestNOC : ContentPage
     }
     public async Task<string> GetBillingContactName()
     {
-        // The first contact flagged for billing is cached in Settings, so later calls skip the
-        // lookup; a null result is not cached and the lookup runs again next time.
+        // The first contact flagged for billing is cached in Settings until the next sign-in, so
+        // later calls skip the lookup; a null result is not cached and the lookup runs again next
+        // time.
         if (string.IsNullOrEmpty(Settings.BillingContactName))
         {
             CustomerAccountApiManager custApiManager = new();
