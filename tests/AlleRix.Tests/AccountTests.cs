@@ -62,6 +62,7 @@ public class AccountTests
 
         phone.Tap(AppResources.EditProfileText);
         Assert.True(Enabled(phone, "entryEmail"));
+        Assert.False(Enabled(phone, "pickerLanguage"));
         phone.Type("entryEmail", "dana.new@example.com");
         phone.Tap("btnSave");
         phone.WaitFor("[snackbar] Your details have been updated.");
