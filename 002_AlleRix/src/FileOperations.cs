@@ -120,6 +120,8 @@ namespace AlleRix
                 intent.SetDataAndType(uri, mimeType);
                 // Without this flag, the receiving app cannot read the content URI.
                 intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+                // The application context is not an activity, so the viewer starts in a new task.
+                intent.AddFlags(ActivityFlags.NewTask);
                 context.StartActivity(intent);
             }
         }

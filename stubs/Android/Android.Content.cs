@@ -24,9 +24,16 @@ namespace Android.Content
 
         public ContentResolver ContentResolver => new(this);
 
-        /// <summary>No other app runs here: writes what would open, e.g. "[intent] VIEW content://… application/pdf".</summary>
-        public void StartActivity(Intent intent) =>
+        /// <summary>
+        /// No other app runs here: writes what would open, e.g. "[intent] VIEW content://… application/pdf".
+        /// As on Android, a context that is not an activity starts one only in a new task.
+        /// </summary>
+        public void StartActivity(Intent intent)
+        {
+            if (this is not Android.App.Activity && !intent.Flags.HasFlag(ActivityFlags.NewTask))
+                throw new InvalidOperationException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
             Console.WriteLine($"[intent] {intent.Action[(intent.Action.LastIndexOf('.') + 1)..]} {intent.Data} {intent.Type}".TrimEnd());
+        }
     }
 
     public class ContentResolver
@@ -62,7 +69,7 @@ namespace Android.Content
     }
 
     [Flags]
-    public enum ActivityFlags { GrantReadUriPermission = 0x1 }
+    public enum ActivityFlags { GrantReadUriPermission = 0x1, NewTask = 0x10000000 }
 }
 
 namespace Android.Content.PM
