@@ -48,7 +48,7 @@ namespace AlleRix
                 {
                     // The 250 ms timeout bounds the regex work. Exceeding it throws
                     // RegexMatchTimeoutException rather than returning false.
-                    IsValid = (Regex.IsMatch(e.NewTextValue, AppConstants.EmailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250)))
+                    IsValid = (Regex.IsMatch(e.NewTextValue ?? "", AppConstants.EmailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250)))
                         || (IsEmptyValid && string.IsNullOrEmpty(((Entry)sender).Text));
                 }
                 else
@@ -66,7 +66,8 @@ namespace AlleRix
                 if (!TriggerOnUnfocus)
                 {
                     string senderText = ((Entry)sender)?.Text != null ? ((Entry)sender)?.Text : "";
-                    IsValid = (Regex.IsMatch(senderText, AppConstants.EmailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250)));
+                    IsValid = (Regex.IsMatch(senderText, AppConstants.EmailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250)))
+                        || (IsEmptyValid && string.IsNullOrEmpty(senderText));
                 }
                 else
                 {

@@ -77,9 +77,12 @@ namespace AlleRix
             return true;
         }
 
+        /// <summary>
+        /// A MaxLength of 0 or less disables the check, as MinLength does.
+        /// </summary>
         private void IsMaxLengthValid(Entry entry)
         {
-            if (entry.Text.Length > MaxLength)
+            if (MaxLength > 0 && entry.Text?.Length > MaxLength)
             {
                 string entryText = entry.Text;
                 entryText = entryText.Remove(entryText.Length - 1); // remove last char

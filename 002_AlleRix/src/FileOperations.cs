@@ -50,9 +50,10 @@ namespace AlleRix
             }
             catch (Exception)
             {
+                // A failed write reaches the caller, which shows its notice; nothing is opened.
+                throw;
             }
-            // This runs even if the write threw. StartFileIntent opens the file only when it
-            // exists on disk.
+            // StartFileIntent opens the file only when it exists on disk.
             StartFileIntent(file);
         }
 

@@ -220,8 +220,8 @@ namespace AlleRix
         public static string FACaretRight = "\uF0DA";
         public static string FAColumns = "\uF0DB";
         public static string FASort = "\uF0DC";
-        public static string FASortAsc = "\uF0DD";
-        public static string FASortDesc = "\uF0DE";
+        public static string FASortAsc = "\uF0DE";
+        public static string FASortDesc = "\uF0DD";
         public static string FAEnvelope = "\uF0E0";
         public static string FALinkedin = "\uF0E1";
         public static string FAUndo = "\uF0E2";

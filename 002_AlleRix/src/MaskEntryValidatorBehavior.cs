@@ -56,14 +56,14 @@ namespace AlleRix
 
         /// <summary>
         /// Reformats while the text grows. Literal mask characters are filled in or shifted into
-        /// place, and placeholder positions keep only characters that parse as int. With mask
+        /// place, and placeholder positions keep only characters of their kind. With mask
         /// "99-99", typing "12" gives "12-", and "123" gives "12-3".
         /// </summary>
         void OnEntryTextChanged(object sender, TextChangedEventArgs args)
         {
             var placeholders = new List<char>() { NumericPlaceholder, LetterPlaceholder, AnyCharPlaceholder };
             var entry = sender as Entry;
-            var newValue = entry.Text;
+            var newValue = entry.Text ?? "";
 
             if (IgnoreEmpty && string.IsNullOrEmpty(newValue))
             {
@@ -116,8 +116,11 @@ namespace AlleRix
                                 newValueValues.AddRange(values);
                             }
 
+                            // The numeric placeholder keeps digits, the letter placeholder letters,
+                            // and the any-character placeholder whatever was typed.
                             int number;
-                            if (!int.TryParse(newValueValues[i], out number))
+                            if (charInMaskVale == NumericPlaceholder ? !int.TryParse(newValueValues[i], out number)
+                                : charInMaskVale == LetterPlaceholder && !Regex.IsMatch(newValueValues[i], "^[a-zA-Z]+$"))
                             {
                                 newValueValues[i] = "";
                             }

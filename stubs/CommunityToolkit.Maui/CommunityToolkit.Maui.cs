@@ -1,5 +1,6 @@
 // Stand-in for CommunityToolkit.Maui: the builder extension and its options, ToObservableCollection,
-// the Views namespace, and the alerts (Toast, Snackbar), which are written to standard output.
+// the Views namespace, and the alerts (Toast, Snackbar), which are written to standard output, a
+// snackbar with its background colour.
 using System.Collections.ObjectModel;
 using CommunityToolkit.Maui.Core;
 using Microsoft.Maui.Hosting;
@@ -115,7 +116,7 @@ namespace CommunityToolkit.Maui.Alerts
         public Task Show(CancellationToken token = default)
         {
             token.ThrowIfCancellationRequested();
-            Console.WriteLine($"[snackbar] {Text}");
+            Console.WriteLine($"[snackbar] {Text} ({VisualOptions.BackgroundColor.ToHex()})");
             return Task.CompletedTask;
         }
     }

@@ -1,6 +1,6 @@
 namespace AlleRix.Tests;
 
-/// <summary>The field rules the profile and change-password pages rest on.</summary>
+/// <summary>The field rules the profile, change-password and NOC pages rest on.</summary>
 public class AccountRuleTests
 {
     static T On<T>(Entry entry, T behavior) where T : Behavior<Entry>
@@ -34,5 +34,24 @@ public class AccountRuleTests
         entry.Text = "";
         email.RefreshValidation();
         Assert.False(email.IsValid);
+        entry.Text = null;
+        Assert.False(email.IsValid);
+
+        var optional = On(new Entry(), new EmailValidatorBehavior { IsEmptyValid = true });
+        optional.RefreshValidation();
+        Assert.True(optional.IsValid);
+    }
+
+    [Fact]
+    public void LengthKeepsTypedTextUnderAnUnsetMaximumAndTakesANullText()
+    {
+        var entry = new Entry();
+        var length = On(entry, new EntryLengthBehavior { MinLength = 3 });
+        entry.Text = "ab";
+        Assert.Equal(("ab", false), (entry.Text, length.IsValid));
+        entry.Text = "abc";
+        Assert.Equal(("abc", true), (entry.Text, length.IsValid));
+        entry.Text = null;
+        Assert.False(length.IsValid);
     }
 }

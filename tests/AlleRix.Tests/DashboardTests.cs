@@ -198,6 +198,41 @@ public class DashboardTests
     }
 
     [Fact]
+    public void APhoneWithSaudiSettingsReadsTheServersAmountsAndDates()
+    {
+        // ar-SA writes decimals with the Arabic decimal separator and dates in the Umm al-Qura calendar.
+        var saudi = CultureInfo.GetCultureInfo("ar-SA");
+        CultureInfo.DefaultThreadCurrentCulture = saudi;
+        try
+        {
+            using var session = Dashboard(login: "sara", password: "Sara@2024");
+            var phone = session.Phone;
+            Assert.Equal(298.9m, phone.Run(() => ((List<Data>)phone.Find<RadialBarSeries>("amtChart").ItemsSource).Single().Amount));
+
+            phone.Tap("btnViewBillsPayments");
+            phone.WaitUntil(() => phone.Page.GetType().Name == "StatementsListPage" && phone.Text("lblBalanceValue")?.Length > 0);
+            Assert.Equal(298.9m.ToString("#,##0.00", saudi), phone.Text("lblBalanceValue"));
+
+            phone.Run(() => Shell.Current.GoToAsync("//usage"));
+            phone.WaitUntil(() => phone.Find<SfCartesianChart>("chart")?.IsVisible == true);
+            var points = phone.Run(() => ((IEnumerable<UsageModel>)phone.Find<ColumnSeries>("columnSeries").ItemsSource)?.ToList());
+            Assert.Equal(6, points?.Count);
+            phone.Run(() => phone.Find<ColumnSeries>("columnSeries").SelectDataPoint(0));
+            Assert.Equal(decimal.Parse(points[0].AvgDailyUsageDisplay, CultureInfo.InvariantCulture).ToString("#,##0.00", saudi), phone.Text("lblDayValue"));
+
+            phone.Run(() => Shell.Current.GoToAsync("//settings"));
+            phone.WaitFor("[page] SettingsPage");
+            phone.Tap("gridMyProf");
+            phone.WaitUntil(() => phone.Page is MyProfilePage && phone.Text("txtEmiratesId") != null);
+            Assert.Equal(new DateTime(2026, 8, 1), phone.Run(() => phone.Find<DatePicker>("pickerDate").Date));
+
+            phone.Run(() => Shell.Current.GoToAsync("//noc"));
+            phone.WaitUntil(() => phone.Page is Views.RequestNOC.RequestNOC && phone.Find<DatePicker>("dpMoveOutDate").Date == DateTime.Today.AddDays(25));
+        }
+        finally { CultureInfo.DefaultThreadCurrentCulture = null; }
+    }
+
+    [Fact]
     public void UsageErrorAnswerShowsItsMessage()
     {
         using var session = Dashboard();

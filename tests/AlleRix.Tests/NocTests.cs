@@ -126,6 +126,16 @@ public class NocTests
         var phone = OpenNoc(session);
         phone.Tap("switchEFTOptOut");
         phone.WaitUntil(() => !phone.Find<Border>("EFTFieldsStack").IsVisible);
+        try
+        {
+            // Offline, the button comes back after the no-connection notice.
+            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", "true");
+            phone.Tap("btnRequestNOC");
+            phone.WaitUntil(() => Button(phone).IsEnabled && Button(phone).Text == "Request NOC");
+        }
+        finally { Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", null); }
+        phone.WaitFor("[snackbar] No internet connection.");
+        Assert.Empty(session.State.EftDetails);
         phone.Tap("btnRequestNOC");
         phone.WaitFor("[snackbar] Your NOC request NOC-5001");
         Assert.Equal("Y", Assert.Single(session.State.EftDetails).EFTOptOut);

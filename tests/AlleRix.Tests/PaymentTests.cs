@@ -47,13 +47,16 @@ public class PaymentTests
         var phone = session.Phone;
         const string premium = "Same-day reconnection adds a premium charge of 150.00 AED.";
         Assert.True(Shown(phone, "rbAfter"));
+        GridLength PremiumRow() => phone.Run(() => phone.Find<RowDefinition>("FirstRowDefinition").Height);
 
         phone.Tap("rbAfter");
         phone.WaitUntil(() => phone.Text("lblMainAmountDueValue") == "618.20");
         Assert.NotNull(phone.Find<Label>(premium));
+        Assert.Equal(GridLength.Auto, PremiumRow());
         phone.Tap("rbNext");
         phone.WaitUntil(() => phone.Text("lblMainAmountDueValue") == "468.20");
         Assert.Throws<InvalidOperationException>(() => phone.Find<Label>(premium));
+        Assert.Equal(new GridLength(0), PremiumRow());
 
         // Coming back reloads from the first state: next day, plain balance, no premium.
         phone.Tap("rbAfter");
@@ -134,5 +137,12 @@ public class PaymentTests
         Assert.Contains("/gateway/PAY", phone.WaitFor("[browser]"));
         var order = Assert.Single(session.State.PaymentRequests);
         Assert.Equal(("300100202", 100m), (order.Accounts.Single().Party.Code, order.Accounts.Single().Amount));
+
+        // Once the gateway has taken everything, coming back from it shows no accounts and no total.
+        foreach (var party in session.State.Data.Parties.Where(p => p.Code is "300100101" or "300100202"))
+            party.Payments.Add(new MobileApi.Entry { Id = 89000 + party.Id, Day = 1, Amount = party.Balance, Method = "Card" });
+        phone.Run(() => { var page = (IPageController)phone.Page; page.SendDisappearing(); page.SendAppearing(); });
+        phone.WaitUntil(() => phone.Page is Views.Payment.PayLinkedAccountPage && !phone.Page.GetVisualTreeDescendants().Any(v => v is Grid { BindingContext: AccountModel }));
+        Assert.Equal(("", "0"), phone.Run(() => (phone.Text("lblTotalAmountToPay"), Settings.TotalAccountDue)));
     }
 }

@@ -61,6 +61,16 @@ public class SettingsTests
         var request = Assert.Single(session.State.ServiceRequests);
         Assert.Equal(("BILL", "The meter was not read this month.", "Y", "1001"), (request.RequestType, request.RequestBody, request.EmailCustCopy, request.PartyId));
         Assert.Equal("", phone.Text("editorDescription"));
+
+        // Offline, the button comes back after the no-connection notice.
+        try
+        {
+            Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", "true");
+            phone.Tap("btnSubmit");
+            phone.WaitUntil(() => phone.Find<Button>("btnSubmit").IsEnabled && phone.Text("btnSubmit") == AppResources.SubmitText);
+        }
+        finally { Environment.SetEnvironmentVariable("ALLERIX_OFFLINE", null); }
+        phone.WaitFor("[snackbar] No internet connection.");
     }
 
     [Fact]

@@ -85,7 +85,8 @@ public class SignInTests
         p.WaitFor("[snackbar] Please fill in all required fields.");
         p.Type("entryWebLogin", "demo");
         p.Tap("btnSubmit");
-        p.WaitFor("[snackbar] A password reminder has been sent to the e-mail address registered for demo.");
+        var notice = p.WaitFor("[snackbar] A password reminder has been sent to the e-mail address registered for demo.");
+        Assert.EndsWith($"({Colors.DimGray.ToHex()})", notice);
         Assert.Equal(["demo"], s.State.PasswordReminders);
     }
 

@@ -81,9 +81,10 @@ partial class PayLinkedAccountViewModel : BaseViewModel
                      else
                      {
                          IsShowSelectAll = false;
+                         TotalDueBalance = "0";
+                         TotalAmountToPay = "";
                      }
-                     // When the response has no accounts this stores the value left from the
-                     // previous load, which starts at "0".
+                     // When the response has no accounts this stores "0".
                      Settings.TotalAccountDue = TotalDueBalance.ToString();
                  }
                  else

@@ -211,7 +211,7 @@ public class PaymentViewModel : BaseViewModel
                 invoice.AccountName = name;
 
                 // The recon fee message is kept only when the flag is "Y" and there is text;
-                // otherwise the message is blanked.
+                // otherwise the message is blanked and the flag goes back to "N".
                 if (invoice.DisplayReconFee == "Y" && !string.IsNullOrEmpty(invoice.PaymentMessage))
                 {
                     DisplayReconFee = invoice.DisplayReconFee;
@@ -219,6 +219,7 @@ public class PaymentViewModel : BaseViewModel
                 else
                 {
                     invoice.PaymentMessage = "";
+                    DisplayReconFee = "N";
                 }
 
                 // Collection and bound properties are updated on the UI thread because this runs

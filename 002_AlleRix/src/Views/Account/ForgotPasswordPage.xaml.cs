@@ -69,10 +69,10 @@ public partial class ForgotPasswordPage : ContentPage
                     {
                         foreach (var message in res.ResponseMessages)
                         {
-                            // Non-information messages go to a notification. Information messages
-                            // go to an error snack bar, with any text containing "Sql Exception:"
-                            // replaced by the generic application error.
-                            if (message.MessageType.ToString() != ResponseMessageType.Information.ToString())
+                            // Information messages go to a notification. Other messages go to an
+                            // error snack bar, with any text containing "Sql Exception:" replaced by
+                            // the generic application error.
+                            if (message.MessageType.ToString() == ResponseMessageType.Information.ToString())
                                 Utils.ShowNotification(message.Message);
                             else
                                 Utils.ShowSnackBar(message.Message.Contains("Sql Exception:") ? AlleRix.Resources.Languages.AppResources.ApplicationError : message.Message, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);

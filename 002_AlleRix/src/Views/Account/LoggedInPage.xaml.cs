@@ -15,12 +15,6 @@ public partial class LoggedInPage : ContentPage
     {
         InitializeComponent();
         Loaded += OnLoaded;
-    }
-
-    async void OnLoaded(object sender, EventArgs e)
-    {
-        // Get last logged in user partycode
-        lblAccountNum.Text = await SecureStorage.Default.GetAsync("biometric_partycode");
 
         // Login With another account
         btnLoginWithAnotherAccount.Clicked += async (s, v) =>
@@ -28,6 +22,12 @@ public partial class LoggedInPage : ContentPage
             // Force logout
             await AppShell.Current.LoginWithAnotherAccount();
         };
+    }
+
+    async void OnLoaded(object sender, EventArgs e)
+    {
+        // Get last logged in user partycode
+        lblAccountNum.Text = await SecureStorage.Default.GetAsync("biometric_partycode");
 
         CustomerCareApiManager apiManager = new CustomerCareApiManager();
         // The contact details are fetched once and cached on the shell, so later loads of this

@@ -96,8 +96,8 @@ public partial class MyProfilePage : IQueryAttributable
                     // CustIdDate must match "MM/dd/yyyy HH:mm:ss" exactly; any other shape throws
                     // FormatException, which the catch below turns into the generic error snackbar
                     // after the earlier fields are already filled.
-                    DateTime dateTime = DateTime.ParseExact(accountItems.CustIdDate, "MM/dd/yyyy HH:mm:ss", null);
-                    var formattedDate = dateTime.ToString("dd/MM/yyyy");
+                    DateTime dateTime = DateTime.ParseExact(accountItems.CustIdDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    var formattedDate = dateTime.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                     CultureInfo culture = new CultureInfo("en-GB");
                     // The value is formatted to dd/MM/yyyy and parsed back with en-GB, so only the
                     // date part survives: "03/15/2024 10:30:00" becomes 15 March 2024 at midnight.

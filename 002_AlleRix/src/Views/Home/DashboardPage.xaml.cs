@@ -103,7 +103,7 @@ public partial class DashboardPage : ContentPage
                 // as 0, e.g. a balance of -12.50 plots as 0.
                 if (Settings.NumberOfLinkedAccounts == 0)
                 {
-                    var itemValue = Convert.ToDecimal(currentInvoice.TotalBalance) > 0 ? Convert.ToDecimal(currentInvoice.TotalBalance) : 0;
+                    var itemValue = Convert.ToDecimal(currentInvoice.TotalBalance, AppConstants.EnforcedCulture) > 0 ? Convert.ToDecimal(currentInvoice.TotalBalance, AppConstants.EnforcedCulture) : 0;
                     DataList.Add(new Data { Account = accountNumber ?? "", Amount = itemValue });
                 }
                 else

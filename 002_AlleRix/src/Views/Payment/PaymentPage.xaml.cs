@@ -143,7 +143,7 @@ public partial class PaymentPage : ContentPage
             Value = ""
         };
         emptyPremiumTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
-        emptyPremiumTrigger.Setters.Add(new Setter { TargetName = "FirstRowDefinition", Property = VisualElement.HeightProperty, Value = 0d });
+        emptyPremiumTrigger.Setters.Add(new Setter { TargetName = "FirstRowDefinition", Property = RowDefinition.HeightProperty, Value = new GridLength(0d) });
         premiumMessageLabel.Triggers.Add(emptyPremiumTrigger);
         paymentTypeGrid.Children.Add(premiumMessageLabel);
 

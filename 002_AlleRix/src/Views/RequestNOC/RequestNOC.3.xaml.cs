@@ -84,9 +84,8 @@ namespace AlleRix.Views.RequestNOC
                                     VOCDetails = await new SystemApiManager().GetVOCDetails(AppShell.CurrentUser.PartyId.ToString(), "VOCURL_PAY");
 
                                     // The survey opens only when the lookup returns an Information
-                                    // reply with a non-empty URL; a null ResponseMessage or Result
-                                    // here throws.
-                                    if (VOCDetails != null && VOCDetails.ResponseMessage.MessageType == ResponseMessageType.Information && !string.IsNullOrEmpty(VOCDetails.Result.VOCURL))
+                                    // reply with a non-empty URL; otherwise it is skipped.
+                                    if (VOCDetails?.ResponseMessage?.MessageType == ResponseMessageType.Information && !string.IsNullOrEmpty(VOCDetails.Result?.VOCURL))
                                     {
                                         await ProcessVOC(VOCDetails);
                                     }

@@ -79,12 +79,12 @@ public partial class RequestNOC : ContentPage
                     // The service sends dates as month/day/year with a 24-hour time; ParseExact
                     // throws on any other shape, and the throw reaches the catch in OnAppearing,
                     // leaving the page as set so far.
-                    DateTime dt = DateTime.ParseExact(NOCValidResult.NOCExpiryDate, "MM/dd/yyyy HH:mm:ss", null);
+                    DateTime dt = DateTime.ParseExact(NOCValidResult.NOCExpiryDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
                     // Formatting to day/month/year and parsing back with en-GB drops the time of
                     // day, so the picker shows only the date; 03/15/2025 14:30:00 becomes
                     // 15/03/2025 at midnight.
-                    DateTime parsedDate2 = DateTime.ParseExact(dt.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
+                    DateTime parsedDate2 = DateTime.ParseExact(dt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
 
                     dpMoveOutDate.Date = parsedDate2;
                     lNOCDate.Text = AppResources.NOCExpiryText;
@@ -96,9 +96,9 @@ public partial class RequestNOC : ContentPage
                 {
                     btnRequestNOC.IsEnabled = false;
 
-                    DateTime dt = DateTime.ParseExact(NOCValidResult.NOCRequestDate, "MM/dd/yyyy HH:mm:ss", null);
+                    DateTime dt = DateTime.ParseExact(NOCValidResult.NOCRequestDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
-                    DateTime parsedDate2 = DateTime.ParseExact(dt.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
+                    DateTime parsedDate2 = DateTime.ParseExact(dt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
 
                     dpMoveOutDate.Date = parsedDate2;
                     lNOCDate.Text = AppResources.NOCDateText;
@@ -223,13 +223,14 @@ public partial class RequestNOC : ContentPage
         if (ValidateFields)
         {
             OnIsBusy(true);
-            // The busy state is shown before the connectivity check runs.
+            // The busy state is shown before the connectivity check runs, and cleared after it.
             await Task.Delay(1000);
 
             await AppShell.ExecuteIfConnected(async () =>
             {
                 await UpdateContact();
             });
+            OnIsBusy(false);
 
         }
         else
@@ -243,15 +244,15 @@ public partial class RequestNOC : ContentPage
     private async Task ProcessVOC(VOCDetailsResponse vocDetails)
     {
         submitURL = vocDetails.Result.SubmitURL;
-        // Query values are joined unescaped, so names or units with spaces, ampersands or equals
-        // signs change the resulting query.
+        // The name, unit and project are escaped, so spaces, ampersands or equals signs in them
+        // stay inside their own values.
         var html = new Uri(vocDetails.Result.VOCURL + "?id=" +
             vocDetails.Result.PartyId +
             "&type=2" +
-            "&name=" + vocDetails.Result.PartyName +
+            "&name=" + Uri.EscapeDataString(vocDetails.Result.PartyName ?? "") +
             "&acc=" + vocDetails.Result.PartyId +
-            "&unit=" + vocDetails.Result.UnitNumber +
-            "&proj=" + vocDetails.Result.Project +
+            "&unit=" + Uri.EscapeDataString(vocDetails.Result.UnitNumber ?? "") +
+            "&proj=" + Uri.EscapeDataString(vocDetails.Result.Project ?? "") +
             "&tran=3",
             UriKind.Absolute);
 

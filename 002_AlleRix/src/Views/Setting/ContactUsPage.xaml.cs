@@ -168,17 +168,23 @@ public partial class ContactUsPage : ContentPage
         await borderWebsite.ScaleTo(0.95, 50, Easing.CubicOut);
         await borderWebsite.ScaleTo(1, 50, Easing.CubicIn);
 
-        if (!string.IsNullOrEmpty(Website))
+        try
         {
-            var url = Website.ToUpperInvariant().StartsWith("HTTP") ? Website : "http://" + Website;
-            await Browser.Default.OpenAsync(new Uri(url));
+            if (!string.IsNullOrEmpty(Website))
+            {
+                var url = Website.ToUpperInvariant().StartsWith("HTTP") ? Website : "http://" + Website;
+                await Browser.Default.OpenAsync(new Uri(url));
+            }
+        }
+        catch (Exception)
+        {
         }
     }
 
     private async void OnSubmitClicked(object sender, EventArgs e)
     {
         // Busy state is shown first, and the fixed 1000 ms wait keeps it visible before the
-        // request starts.
+        // request starts; it is cleared after the request, or at once when offline.
         OnIsBusy(true);
         await Task.Delay(1000);
 
@@ -248,6 +254,7 @@ public partial class ContactUsPage : ContentPage
                 Utils.ShowSnackBar(AppResources.ExceptionDesc, AppConstants.ToastTimeSpan,
                     ToastNotificationType.Error);
         });
+        OnIsBusy(false);
     }
 
     private async void OnIsBusy(bool value)

@@ -43,7 +43,7 @@ public partial class StatementsListPage : ContentPage
                     foreach (var statement in statementItems.MonthItemValues)
                     {
                         if (first)
-                            lblBalanceValue.Text = decimal.TryParse(statement.RunningBalance, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture, out decimal amount) ? amount.ToString(AppShell.GetCurrencyFormat()) : statement.RunningBalance;
+                            lblBalanceValue.Text = decimal.TryParse(statement.RunningBalance, System.Globalization.NumberStyles.Number, AppConstants.EnforcedCulture, out decimal amount) ? amount.ToString(AppShell.GetCurrencyFormat()) : statement.RunningBalance;
                         if (statementItems.StatementsList.Count() > 0)
                         {
                             foreach (var item in statementItems.StatementsList)
@@ -56,7 +56,7 @@ public partial class StatementsListPage : ContentPage
                                         TranType = item.TranType,
                                         TranDate = item.TranDate,
                                         Descr = item.Descr,
-                                        TranAmount = decimal.TryParse(item.TranAmount, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture, out decimal balance) ? balance.ToString(AppShell.GetCurrencyFormat()) : item.TranAmount,
+                                        TranAmount = decimal.TryParse(item.TranAmount, System.Globalization.NumberStyles.Number, AppConstants.EnforcedCulture, out decimal balance) ? balance.ToString(AppShell.GetCurrencyFormat()) : item.TranAmount,
                                         Icon = item.Icon,
                                         ColumnOne = 1,
                                         ColumnTwo = 0,
@@ -73,6 +73,7 @@ public partial class StatementsListPage : ContentPage
                         {
                             Utils.ShowNotification(AppResources.NoStatementDesc, Tally.Engage.Models.ToastNotificationType.Warning);
                             await Shell.Current.GoToAsync("//settings");
+                            break;
                         }
                         first = false;
                     }

@@ -134,7 +134,7 @@ namespace AlleRix.Views.Usage
                 {
                     // Only categories in exact "MM/yyyy" form become points, for example "03/2024"
                     // gives 1 March 2024 on the date axis; any other category is dropped silently.
-                    if (DateTime.TryParseExact(item.Category, pattern, null, DateTimeStyles.None, out parsedDate))
+                    if (DateTime.TryParseExact(item.Category, pattern, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedDate))
                     {
                         UsageModel usageItem = new UsageModel(parsedDate, item.CategoryAlt, item.ReadValue, item.ReadValueAlt, item.AvgDailyUsage, item.AvgDailyUsageAlt);
                         // DisplayStyle is compared case-insensitively, so "Line" and "LINE" both
@@ -218,8 +218,8 @@ namespace AlleRix.Views.Usage
                     // The display strings are reformatted with the configured currency format only
                     // when they parse as decimals; otherwise the raw text is shown unchanged, so
                     // values the server sends preformatted still appear.
-                    bool monthParsed = decimal.TryParse(monthValue, out decimal monthDecimal);
-                    bool dayParsed = decimal.TryParse(dayValue, out decimal dayDecimal);
+                    bool monthParsed = decimal.TryParse(monthValue, NumberStyles.Number, AppConstants.EnforcedCulture, out decimal monthDecimal);
+                    bool dayParsed = decimal.TryParse(dayValue, NumberStyles.Number, AppConstants.EnforcedCulture, out decimal dayDecimal);
                     lblMonthValue.Text = monthParsed ? monthDecimal.ToString(AppShell.MobileConfiguration.Authenticated.CurrencyFormat) : monthValue;
                     lblMonthText.Text = AppResources.TotalMonthUsageText + " " + xAxis;
                     lblDayValue.Text = dayParsed ? dayDecimal.ToString(AppShell.MobileConfiguration.Authenticated.CurrencyFormat) : dayValue;
