@@ -61,7 +61,7 @@ namespace AlleRix
             // Runs after IsValid is set. It shortens entry.Text by one character, which raises
             // TextChanged again, so this handler re-enters once per removed character. For
             // example, a 12-character paste with MaxLength 10 takes two extra passes.
-            this.IsMaxLengthValid(entry);
+            this.EnforceMaxLength(entry);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace AlleRix
         /// <summary>
         /// A MaxLength of 0 or less disables the check, as MinLength does.
         /// </summary>
-        private void IsMaxLengthValid(Entry entry)
+        private void EnforceMaxLength(Entry entry)
         {
             if (MaxLength > 0 && entry.Text?.Length > MaxLength)
             {

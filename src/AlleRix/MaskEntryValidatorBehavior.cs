@@ -81,9 +81,9 @@ namespace AlleRix
                 {
                     for (int i = 0; i < Mask.Length; i++)
                     {
-                        char charInMaskVale = Mask[i];
+                        char charInMaskValue = Mask[i];
 
-                        if (placeholders.IndexOf(charInMaskVale) == -1)
+                        if (placeholders.IndexOf(charInMaskValue) == -1)
                         {
                             // Pads with empty strings so index i exists. Empty slots vanish in the
                             // join.
@@ -93,18 +93,18 @@ namespace AlleRix
                                 newValueValues.AddRange(values);
                             }
 
-                            if (charInMaskVale.ToString() != newValueValues[i])
+                            if (charInMaskValue.ToString() != newValueValues[i])
                             {
                                 // A letter or an empty slot is overwritten by the literal.
                                 // Anything else, such as a typed digit, is pushed one place right
                                 // by inserting the literal before it.
                                 if (Regex.IsMatch(newValueValues[i], "^[a-zA-Z]+$") || string.IsNullOrEmpty(newValueValues[i]))
                                 {
-                                    newValueValues[i] = charInMaskVale.ToString();
+                                    newValueValues[i] = charInMaskValue.ToString();
                                 }
                                 else
                                 {
-                                    newValueValues.Insert(i, charInMaskVale.ToString());
+                                    newValueValues.Insert(i, charInMaskValue.ToString());
                                 }
                             }
                         }
@@ -119,8 +119,8 @@ namespace AlleRix
                             // The numeric placeholder keeps digits, the letter placeholder letters,
                             // and the any-character placeholder whatever was typed.
                             int number;
-                            if (charInMaskVale == NumericPlaceholder ? !int.TryParse(newValueValues[i], out number)
-                                : charInMaskVale == LetterPlaceholder && !Regex.IsMatch(newValueValues[i], "^[a-zA-Z]+$"))
+                            if (charInMaskValue == NumericPlaceholder ? !int.TryParse(newValueValues[i], out number)
+                                : charInMaskValue == LetterPlaceholder && !Regex.IsMatch(newValueValues[i], "^[a-zA-Z]+$"))
                             {
                                 newValueValues[i] = "";
                             }

@@ -53,7 +53,7 @@ public partial class ManageLinkedAccountsViewModel : BaseViewModel
                          {
                              // The account currently selected in Settings is disabled, so it
                              // cannot be acted on from this list.
-                             var AccountModel = new AccountModel
+                             var accountModel = new AccountModel
                              {
                                  AccNumber = account.AccountNumber.ToString(),
                                  AccountId = account.AccountId.ToString(),
@@ -62,7 +62,7 @@ public partial class ManageLinkedAccountsViewModel : BaseViewModel
                                  TotalOutstanding = account.TotalOutstanding.ToString() + " AED",
                                  IsEnabled = (account.AccountId.ToString() != Settings.SelectedId) ? true : false
                              };
-                             LinkedAccounts.Add(AccountModel);
+                             LinkedAccounts.Add(accountModel);
                          }
                      }
                      // Count and total come from the response summary fields, not from the rows
@@ -144,14 +144,14 @@ public partial class ManageLinkedAccountsViewModel : BaseViewModel
                  };
                  DelinkedAccount account = new DelinkedAccount();
                  account.DelinkPartyID = delinkPartyID;
-                 var DelinkAccountsList = new List<DelinkedAccount>();
-                 DelinkAccountsList.Add(account);
-                 var delinkaccounts = new DelinkedAccounts()
+                 var delinkAccountsList = new List<DelinkedAccount>();
+                 delinkAccountsList.Add(account);
+                 var delinkedAccounts = new DelinkedAccounts()
                  {
-                     DelinkedAccount = DelinkAccountsList
+                     DelinkedAccount = delinkAccountsList
                  };
 
-                 request.DelinkedAccounts = delinkaccounts;
+                 request.DelinkedAccounts = delinkedAccounts;
 
                  var result = await customerAccountApiManager.DeLinkAccount(request);
                  response = result;

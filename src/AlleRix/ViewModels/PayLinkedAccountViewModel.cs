@@ -57,10 +57,10 @@ partial class PayLinkedAccountViewModel : BaseViewModel
                      if (result.ResultMsg.LinkedAccounts.Account.Count() > 0)
                      {
                          IsShowSelectAll = true;
-                         double TotalPayableAmount = 0;
+                         double totalPayableAmount = 0;
                          foreach (var account in result.ResultMsg.LinkedAccounts.Account)
                          {
-                             var AccountModel = new PayLinkedAccountModel
+                             var accountModel = new PayLinkedAccountModel
                              {
                                  AccNumber = account.AccountNumber.ToString(),
                                  AccountId = account.AccountId.ToString(),
@@ -72,11 +72,11 @@ partial class PayLinkedAccountViewModel : BaseViewModel
                              };
                              // Summed as double; for example, 120.5 and 79.5 give 200, shown as
                              // "200 AED".
-                             TotalPayableAmount = Math.Round(TotalPayableAmount + account.TotalAmount, 2);
-                             LinkedAccounts.Add(AccountModel);
+                             totalPayableAmount = Math.Round(totalPayableAmount + account.TotalAmount, 2);
+                             LinkedAccounts.Add(accountModel);
                          }
-                         TotalDueBalance = TotalPayableAmount.ToString();
-                         TotalAmountToPay = TotalPayableAmount.ToString() + " AED";
+                         TotalDueBalance = totalPayableAmount.ToString();
+                         TotalAmountToPay = totalPayableAmount.ToString() + " AED";
                      }
                      else
                      {

@@ -166,12 +166,12 @@ public class PaymentViewModel : BaseViewModel
                     IsRecon = false;
                     AfterHoursMessage = "";
                 }
-                var mapperConfiguration1 = new MapperConfiguration(cfg =>
+                var paymentInfoMapperConfiguration = new MapperConfiguration(cfg =>
                 {
                     cfg.CreateMap<BaseModel, Tally.Engage.Models.Payment.PaymentInfo>();
                 });
-                var mapper1 = mapperConfiguration1.CreateMapper();
-                var request = mapper1.Map<Tally.Engage.Models.Payment.PaymentInfo>(AppShell.CurrentBaseModel());
+                var paymentInfoMapper = paymentInfoMapperConfiguration.CreateMapper();
+                var request = paymentInfoMapper.Map<Tally.Engage.Models.Payment.PaymentInfo>(AppShell.CurrentBaseModel());
                 // Amount "0" with mode "RET" asks the server for the current balance, not a
                 // specific payment.
                 request.Amount = "0";
@@ -191,22 +191,22 @@ public class PaymentViewModel : BaseViewModel
                 | NumberStyles.AllowCurrencySymbol;
 
                 var cultureInfo = new CultureInfo("en-US");
-                decimal outresult;
+                decimal balance;
 
-                // Parsed with en-US rules whatever the device culture; on parse failure outresult
+                // Parsed with en-US rules whatever the device culture; on parse failure balance
                 // is zero, so the balance shows "0.00".
-                decimal.TryParse(invoice.TotalBalance, numberStyle, cultureInfo, out outresult);
+                decimal.TryParse(invoice.TotalBalance, numberStyle, cultureInfo, out balance);
 
                 // The "n" format adds group separators and two decimals under the current culture,
                 // e.g. 1234.5 becomes "1,234.50".
-                invoice.TotalBalance = outresult.ToString("n");
+                invoice.TotalBalance = balance.ToString("n");
 
-                invoice.AmountToBePaid = outresult.ToString("n");
+                invoice.AmountToBePaid = balance.ToString("n");
 
                 // Uses the name of the selected linked account, falling back to the current user's
                 // account name when it is not found.
-                var accountName = AppShell.CustomerAccounts.Count > 0 ? AppShell.CustomerAccounts.Find(x => x.AccountId.ToString() == Settings.SelectedId) : null;
-                var name = accountName != null ? accountName.AccountName : AppShell.CurrentUser?.AccountName;
+                var account = AppShell.CustomerAccounts.Count > 0 ? AppShell.CustomerAccounts.Find(x => x.AccountId.ToString() == Settings.SelectedId) : null;
+                var name = account != null ? account.AccountName : AppShell.CurrentUser?.AccountName;
 
                 invoice.AccountName = name;
 

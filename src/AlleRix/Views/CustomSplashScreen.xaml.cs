@@ -15,11 +15,11 @@ public partial class CustomSplashScreen : ContentPage
         {
             await Task.Delay(1000);
 
-            var t1 = logoImage.TranslateTo(400d, 0d, 3000, Easing.Linear);
-            var t2 = logoImage.ScaleTo(1.5, 3000, Easing.Linear);
+            var translation = logoImage.TranslateTo(400d, 0d, 3000, Easing.Linear);
+            var scaling = logoImage.ScaleTo(1.5, 3000, Easing.Linear);
 
             // Both animations run together for 3000 ms; navigation waits until they finish.
-            await Task.WhenAll(t1, t2);
+            await Task.WhenAll(translation, scaling);
 
             await NavigateToMainApplication();
         };

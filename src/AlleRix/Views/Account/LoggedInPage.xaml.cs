@@ -10,7 +10,7 @@ namespace AlleRix.Views.Account;
 
 public partial class LoggedInPage : ContentPage
 {
-    private readonly CustomerAccountApiManager _accountsapiManager = new CustomerAccountApiManager();
+    private readonly CustomerAccountApiManager _accountsApiManager = new CustomerAccountApiManager();
     public LoggedInPage()
     {
         InitializeComponent();
@@ -161,7 +161,7 @@ public partial class LoggedInPage : ContentPage
             // need the UI thread that this method is holding.
             var validationResult = Task.Run(async () =>
             {
-                var result = await _accountsapiManager.CheckMobileAppVersion(deviceDetails);
+                var result = await _accountsApiManager.CheckMobileAppVersion(deviceDetails);
                 return result;
             }).GetAwaiter().GetResult();
 

@@ -19,7 +19,7 @@ public partial class LoginPage : ContentPage
 {
     private WebView termsView;
     private readonly CustomerUsersApiManager _apiManager = new();
-    private readonly CustomerAccountApiManager _accountsapiManager = new();
+    private readonly CustomerAccountApiManager _accountsApiManager = new();
     public LoginPage()
     {
         Initialize();
@@ -219,7 +219,7 @@ public partial class LoginPage : ContentPage
 
             try
             {
-                bool isIntAvailableAsync = await CrossFingerprint.Current.IsAvailableAsync(false);
+                bool isAvailable = await CrossFingerprint.Current.IsAvailableAsync(false);
                 var biometric_enabled = await SecureStorage.Default.GetAsync("biometric_enabled");
                 var biometric_partyid = await SecureStorage.Default.GetAsync("biometric_partyid");
                 var auth_token = await SecureStorage.Default.GetAsync("auth_token");
@@ -230,7 +230,7 @@ public partial class LoginPage : ContentPage
                 // Biometric login starts only if the sensor is available, the user opted in, and
                 // both the stored party id and the stored token are present. If any of these is
                 // missing, the tap does nothing and shows no message.
-                if (isIntAvailableAsync && bioEnabled && !string.IsNullOrEmpty(biometric_partyid) && !string.IsNullOrEmpty(auth_token))
+                if (isAvailable && bioEnabled && !string.IsNullOrEmpty(biometric_partyid) && !string.IsNullOrEmpty(auth_token))
                 {
                     var config = new AuthenticationRequestConfiguration("Login using biometrics", "Confirm login with your biometrics");
 
@@ -323,7 +323,7 @@ public partial class LoginPage : ContentPage
             // Blocks the calling thread until the version check completes, so this method can stay
             // synchronous and return a bool for the navigation guard. The call runs inside
             // Task.Run so its continuation does not need the UI thread that is waiting here.
-            var response = Task.Run(async () => await _accountsapiManager.CheckMobileAppVersion(deviceDetails)).GetAwaiter().GetResult();
+            var response = Task.Run(async () => await _accountsApiManager.CheckMobileAppVersion(deviceDetails)).GetAwaiter().GetResult();
 
             if (response?.ResponseMessages != null)
             {

@@ -58,12 +58,12 @@ public partial class ManageLinkedAccounts : ContentPage
     {
         // The template's CommandParameter binds AccountId; anything that isn't a string is
         // ignored.
-        if (sender is Button button && button.CommandParameter is string AccountId)
+        if (sender is Button button && button.CommandParameter is string accountId)
         {
-            var accountNumber = _viewModel.GetAccountNumberById(AccountId);
+            var accountNumber = _viewModel.GetAccountNumberById(accountId);
             if (await DisplayAlert(string.Format(AppResources.DelinkAccountWarningTitleText, accountNumber), AppResources.DelinkAccountWarningMessageDesc, AppResources.YesText, AppResources.NoText))
             {
-                await DelinkAccountAsync(AccountId);
+                await DelinkAccountAsync(accountId);
             }
         }
     }

@@ -7,7 +7,7 @@ namespace AlleRix.Views.Home;
 
 public partial class DashboardPage
 {
-    private sealed partial class ht
+    private sealed partial class BiometricOfferContent
     {
         internal object LoadDataTemplate()
         {

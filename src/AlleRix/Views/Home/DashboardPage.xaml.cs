@@ -31,7 +31,7 @@ public partial class DashboardPage : ContentPage
     public DashboardPage()
     {
         InitializeComponent();
-        alertWithIcon.ContentTemplate = new DataTemplate(new ht().LoadDataTemplate);
+        alertWithIcon.ContentTemplate = new DataTemplate(new BiometricOfferContent().LoadDataTemplate);
         alertWithIcon.FooterTemplate = new DataTemplate(LoadDataTemplate);
         Loaded += OnLoaded;
         CustomBrushes = new List<Brush> { new SolidColorBrush(Color.FromRgb(0, 166, 182)) };
@@ -43,8 +43,8 @@ public partial class DashboardPage : ContentPage
             if (!AppShell.HidePopup)
             {
                 var isAvailable = await Current.IsAvailableAsync(false);
-                var bpstr = await SecureStorage.Default.GetAsync("biometric_enabled");
-                var bioConfirmation = bpstr != null;
+                var biometricEnabled = await SecureStorage.Default.GetAsync("biometric_enabled");
+                var bioConfirmation = biometricEnabled != null;
                 if (isAvailable && !bioConfirmation)
                     alertWithIcon.Show();
             }
@@ -76,9 +76,9 @@ public partial class DashboardPage : ContentPage
                 lblViewNumberOfLinkedAccounts.Text = string.Format(AppResources.NumberOfLinkedAccountsText, Settings.NumberOfLinkedAccounts);
                 // Copies the shared fields of the base model into the premium-fee request so both
                 // parts of the dashboard request carry the same identity.
-                var mapper1 = new MapperConfiguration(cfg => { cfg.CreateMap<BaseModel, PremiumFeeRequest>(); }).CreateMapper();
+                var mapper = new MapperConfiguration(cfg => { cfg.CreateMap<BaseModel, PremiumFeeRequest>(); }).CreateMapper();
                 var baseModel = AppShell.CurrentBaseModel();
-                var preFeeModel = mapper1.Map<PremiumFeeRequest>(baseModel);
+                var preFeeModel = mapper.Map<PremiumFeeRequest>(baseModel);
                 var request = new DashBoardRequest()
                 {
                     BaseDetails = baseModel,
@@ -122,7 +122,7 @@ public partial class DashboardPage : ContentPage
                 lblThisAccountDueValue.Text = decimal.TryParse(currentInvoice.TotalBalance, NumberStyles.Number, AppConstants.EnforcedCulture, out decimal balAmt) ? balAmt.ToString("0.##") : currentInvoice.TotalBalance;
                 // Must run after the due labels are filled, since it hides the all-accounts
                 // figures and enlarges this account's figures when there are no linked accounts.
-                ManagAccountsDueLabelsVisibility();
+                ManageAccountsDueLabelsVisibility();
                 if (currentInvoice.InvoiceDate != null)
                 {
                     tmpStringBuilder.Clear();
@@ -159,7 +159,7 @@ public partial class DashboardPage : ContentPage
             catch (Exception ex) { Utils.LogError(ex, GetType().Name); };
         });
     }
-    private void ManagAccountsDueLabelsVisibility()
+    private void ManageAccountsDueLabelsVisibility()
     {
         if (Settings.NumberOfLinkedAccounts == 0)
         {

@@ -118,14 +118,14 @@ public partial class PaymentPage : ContentPage
         rbAfter.SetBinding(RadioButton.ContentProperty, "AfterHoursMessage");
         rbAfter.Margin = new Thickness(0d);
         rbAfter.Value = "After";
-        rbAfter.CheckedChanged += OnpaymenttypeCheckedChanged;
+        rbAfter.CheckedChanged += OnPaymentTypeCheckedChanged;
         paymentTypeStack.Children.Add(rbAfter);
 
         rbNext.Content = AppResources.NextDayText;
         rbNext.Margin = new Thickness(0d);
         rbNext.Value = "Next";
         rbNext.IsChecked = true;
-        rbNext.CheckedChanged += OnpaymenttypeCheckedChanged;
+        rbNext.CheckedChanged += OnPaymentTypeCheckedChanged;
         paymentTypeStack.Children.Add(rbNext);
 
         paymentTypeGrid.Children.Add(paymentTypeStack);
@@ -242,7 +242,7 @@ public partial class PaymentPage : ContentPage
         InnerActivityIndicator.IsVisible = false;
     }
 
-    private async void OnpaymenttypeCheckedChanged(object sender, CheckedChangedEventArgs e)
+    private async void OnPaymentTypeCheckedChanged(object sender, CheckedChangedEventArgs e)
     {
         RadioButton selectedButton = (RadioButton)sender;
         if (e.Value && BindingContext is PaymentViewModel viewModel)

@@ -25,19 +25,19 @@ namespace AlleRix.Views.RequestNOC
             {
                 // A new mapper is built on each call; only properties shared by name with the base
                 // model are copied.
-                var mapperPersionalInfo = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, EFTDetails>()).CreateMapper();
-                var basePersionalInfo = AppShell.CurrentBaseModel();
+                var eftMapper = new MapperConfiguration(cfg => cfg.CreateMap<BaseModel, EFTDetails>()).CreateMapper();
+                var eftBaseModel = AppShell.CurrentBaseModel();
 
-                var EFTDetails = mapperPersionalInfo.Map<EFTDetails>(basePersionalInfo);
+                var eftDetails = eftMapper.Map<EFTDetails>(eftBaseModel);
 
-                EFTDetails.EFTBeneficiary = entryEFTBeneficiary.Text;
-                EFTDetails.EFTBeneficiaryApproved = switchEFTBeneficiaryApproved.IsToggled ? "Y" : "N";
-                EFTDetails.EFTIBAN = entryEFTIBAN.Text;
+                eftDetails.EFTBeneficiary = entryEFTBeneficiary.Text;
+                eftDetails.EFTBeneficiaryApproved = switchEFTBeneficiaryApproved.IsToggled ? "Y" : "N";
+                eftDetails.EFTIBAN = entryEFTIBAN.Text;
                 // With no bank picked, the code is sent as null rather than throwing.
-                EFTDetails.EFTBankCode = ((LookupValueDisplay)pickerEFTBankName.SelectedItem)?.Code;
-                EFTDetails.EFTOptOut = switchEFTOptOut.IsToggled ? "Y" : "N";
+                eftDetails.EFTBankCode = ((LookupValueDisplay)pickerEFTBankName.SelectedItem)?.Code;
+                eftDetails.EFTOptOut = switchEFTOptOut.IsToggled ? "Y" : "N";
 
-                var response = await new MimoApiManager().UpdateEFTDetails(EFTDetails);
+                var response = await new MimoApiManager().UpdateEFTDetails(eftDetails);
 
                 if (response.ResponseMessages != null)
                 {
@@ -54,49 +54,47 @@ namespace AlleRix.Views.RequestNOC
                             continue;
                         }
 
-                        var mapperRequest = new MapperConfiguration(cfg =>
+                        var nocMapper = new MapperConfiguration(cfg =>
                         {
                             cfg.CreateMap<BaseModel, NOCRequest>();
                         }).CreateMapper();
 
-                        var baseViewModel = AppShell.CurrentBaseModel();
+                        var nocBaseModel = AppShell.CurrentBaseModel();
 
-                        var request = mapperRequest.Map<NOCRequest>(baseViewModel);
+                        var request = nocMapper.Map<NOCRequest>(nocBaseModel);
 
                         // The "s" format gives a sortable date-time with no time zone, such as
                         // 2024-05-31T00:00:00.
                         request.NocDate = dpMoveOutDate.Date?.ToString("s");
                         request.EmailAddress = txtEmail.Text;
-                        var response2 = await _apiManager.ProcessNOCRequest(request);
+                        var nocResponse = await _apiManager.ProcessNOCRequest(request);
 
-                        if (response2.ResponseMessages != null)
+                        if (nocResponse.ResponseMessages != null)
                         {
-                            foreach (var item2 in response2.ResponseMessages)
+                            foreach (var nocMessage in nocResponse.ResponseMessages)
                             {
-                                if (item2.MessageType.ToString() == ResponseMessageType.Information.ToString())
+                                if (nocMessage.MessageType.ToString() == ResponseMessageType.Information.ToString())
                                 {
                                     // Any Information reply that mentions a SQL exception shows
                                     // the generic application error instead of the raw text.
-                                    Utils.ShowSnackBar(item2.Message.Contains("Sql Exception:") ? AppResources.ApplicationError : item2.Message, AppConstants.ToastTimeSpan, ToastNotificationType.Info);
+                                    Utils.ShowSnackBar(nocMessage.Message.Contains("Sql Exception:") ? AppResources.ApplicationError : nocMessage.Message, AppConstants.ToastTimeSpan, ToastNotificationType.Info);
 
-                                    var VOCDetails = new VOCDetailsResponse();
-
-                                    VOCDetails = await new SystemApiManager().GetVOCDetails(AppShell.CurrentUser.PartyId.ToString(), "VOCURL_PAY");
+                                    var vocDetails = await new SystemApiManager().GetVOCDetails(AppShell.CurrentUser.PartyId.ToString(), "VOCURL_PAY");
 
                                     // The survey opens only when the lookup returns an Information
                                     // reply with a non-empty URL; otherwise it is skipped.
-                                    if (VOCDetails?.ResponseMessage?.MessageType == ResponseMessageType.Information && !string.IsNullOrEmpty(VOCDetails.Result?.VOCURL))
+                                    if (vocDetails?.ResponseMessage?.MessageType == ResponseMessageType.Information && !string.IsNullOrEmpty(vocDetails.Result?.VOCURL))
                                     {
-                                        await ProcessVOC(VOCDetails);
+                                        await ProcessVOC(vocDetails);
                                     }
                                 }
                                 else
                                 {
                                     // Any non-Information type other than Warning shows as an
                                     // error.
-                                    var type = item2.MessageType == ResponseMessageType.Warning ? ToastNotificationType.Warning : ToastNotificationType.Error;
+                                    var type = nocMessage.MessageType == ResponseMessageType.Warning ? ToastNotificationType.Warning : ToastNotificationType.Error;
 
-                                    Utils.ShowNotification(item2.Message, type);
+                                    Utils.ShowNotification(nocMessage.Message, type);
 
                                     continue;
                                 }

@@ -38,8 +38,8 @@ public partial class RequestNOC : ContentPage
             {
                 txtEmail.Text = AppShell.CurrentUser.Email;
                 SystemApiManager systemApiManager = new SystemApiManager();
-                SystemParameter city = await systemApiManager.GetSystemParameter("MOMAXDAYS");
-                RequestNOCMaxDays = int.Parse(city.Value.ToString());
+                SystemParameter maxDays = await systemApiManager.GetSystemParameter("MOMAXDAYS");
+                RequestNOCMaxDays = int.Parse(maxDays.Value.ToString());
                 switchIsDateSet.IsToggled = true;
                 LookupApiManager lookupApiManager = new LookupApiManager();
                 IEnumerable<LookupValueDisplay> result = await lookupApiManager.GetLookupDetails(AppConstants.LookupCodes.Banks);
@@ -59,48 +59,48 @@ public partial class RequestNOC : ContentPage
     {
         dpMoveOutDate.Date = DateTime.Today;
         dpMoveOutDate.IsEnabled = false;
-        NOCApiManager nOCApiManager = new NOCApiManager();
+        NOCApiManager nocApiManager = new NOCApiManager();
         // The button stays disabled while the check is pending so a request cannot be sent before
         // an existing certificate or request is known.
         btnRequestNOC.IsEnabled = false;
-        NOCExpiryDetailsResponse results = await nOCApiManager.ValidateNOCExpiryDate(Settings.SelectedId);
+        NOCExpiryDetailsResponse results = await nocApiManager.ValidateNOCExpiryDate(Settings.SelectedId);
         btnRequestNOC.IsEnabled = true;
         // A null ResponseMessage leaves the picker on today, disabled, and the button enabled
         // again.
         if (!(results.ResponseMessage is null))
         {
-            NOCExpiryDetails NOCValidResult = results.Result;
+            NOCExpiryDetails nocValidResult = results.Result;
             if (results.ResponseMessage.MessageType == ResponseMessageType.Success)
             {
-                if (NOCValidResult.NOCValid == "Y" && !string.IsNullOrEmpty(NOCValidResult.NOCExpiryDate))
+                if (nocValidResult.NOCValid == "Y" && !string.IsNullOrEmpty(nocValidResult.NOCExpiryDate))
                 {
                     btnRequestNOC.IsEnabled = false;
 
                     // The service sends dates as month/day/year with a 24-hour time; ParseExact
                     // throws on any other shape, and the throw reaches the catch in OnAppearing,
                     // leaving the page as set so far.
-                    DateTime dt = DateTime.ParseExact(NOCValidResult.NOCExpiryDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    DateTime dt = DateTime.ParseExact(nocValidResult.NOCExpiryDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
                     // Formatting to day/month/year and parsing back with en-GB drops the time of
                     // day, so the picker shows only the date; 03/15/2025 14:30:00 becomes
                     // 15/03/2025 at midnight.
-                    DateTime parsedDate2 = DateTime.ParseExact(dt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
+                    DateTime dateOnly = DateTime.ParseExact(dt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
 
-                    dpMoveOutDate.Date = parsedDate2;
+                    dpMoveOutDate.Date = dateOnly;
                     lNOCDate.Text = AppResources.NOCExpiryText;
 
                 }
                 // This check runs after the expiry check, so when both dates are present the
                 // request date and its label win over the expiry date.
-                if (!string.IsNullOrEmpty(NOCValidResult.NOCRequestDate))
+                if (!string.IsNullOrEmpty(nocValidResult.NOCRequestDate))
                 {
                     btnRequestNOC.IsEnabled = false;
 
-                    DateTime dt = DateTime.ParseExact(NOCValidResult.NOCRequestDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    DateTime dt = DateTime.ParseExact(nocValidResult.NOCRequestDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
-                    DateTime parsedDate2 = DateTime.ParseExact(dt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
+                    DateTime dateOnly = DateTime.ParseExact(dt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "dd/MM/yyyy", CultureInfo.GetCultureInfo("en-GB"));
 
-                    dpMoveOutDate.Date = parsedDate2;
+                    dpMoveOutDate.Date = dateOnly;
                     lNOCDate.Text = AppResources.NOCDateText;
                 }
                 
@@ -262,7 +262,7 @@ public partial class RequestNOC : ContentPage
             HorizontalOptions = LayoutOptions.FillAndExpand,
             VerticalOptions = LayoutOptions.FillAndExpand
         };
-        vocView.Navigated += vocviewNavigated;
+        vocView.Navigated += OnVocViewNavigated;
 
         StackLayout layout = new StackLayout
         {
@@ -280,7 +280,7 @@ public partial class RequestNOC : ContentPage
         await Navigation.PushAsync(page);
     }
 
-    async void vocviewNavigated(object sender, WebNavigatedEventArgs e)
+    async void OnVocViewNavigated(object sender, WebNavigatedEventArgs e)
     {
         await AppShell.ExecuteIfConnected(async () =>
         {

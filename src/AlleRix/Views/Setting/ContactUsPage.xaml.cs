@@ -85,8 +85,8 @@ public partial class ContactUsPage : ContentPage
                 Email = AppShell.MobileConfiguration.Unauthenticated.Email;
                 Website = AppShell.MobileConfiguration.Unauthenticated.Website;
 
-                var lookApiManager = new LookupApiManager();
-                var enquiryTypes = await lookApiManager.GetLookupDetails(AppConstants.LookupCodes.Enquiry);
+                var lookupApiManager = new LookupApiManager();
+                var enquiryTypes = await lookupApiManager.GetLookupDetails(AppConstants.LookupCodes.Enquiry);
                 EnquiryTypeList = enquiryTypes.ToObservableCollection();
 
                 pickerEnquiry.ItemsSource = EnquiryTypeList;
@@ -190,7 +190,7 @@ public partial class ContactUsPage : ContentPage
 
         await AppShell.ExecuteIfConnected(async () =>
         {
-            var sendFlag = false;
+            var showAlert = false;
             try
             {
                 if (!string.IsNullOrEmpty(editorDescription.Text))
@@ -242,7 +242,7 @@ public partial class ContactUsPage : ContentPage
             {
                 // Only sets a flag here; the snackbar is shown after finally, so the button is
                 // already re-enabled when it appears.
-                sendFlag = true;
+                showAlert = true;
                 exception.LogError(GetType().Name);
             }
             finally
@@ -250,7 +250,7 @@ public partial class ContactUsPage : ContentPage
                 OnIsBusy(false);
             }
 
-            if (sendFlag)
+            if (showAlert)
                 Utils.ShowSnackBar(AppResources.ExceptionDesc, AppConstants.ToastTimeSpan,
                     ToastNotificationType.Error);
         });

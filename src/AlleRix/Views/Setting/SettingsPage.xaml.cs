@@ -45,8 +45,8 @@ public partial class SettingsPage : ContentPage
                     AppShell.MobileConfiguration.Unauthenticated = await _apiManager.GetContactUsDetails(model);
                 }
 
-                var _lookupManager = new LookupApiManager();
-                var dataSource = await _lookupManager.GetLookupDetails(AppConstants.LookupCodes.MobileLanguage);
+                var lookupManager = new LookupApiManager();
+                var dataSource = await lookupManager.GetLookupDetails(AppConstants.LookupCodes.MobileLanguage);
                 languageList = dataSource.ToList();
 
                 var AccountName = AppShell.CurrentUser?.AccountName;
@@ -229,7 +229,7 @@ public partial class SettingsPage : ContentPage
                 bool showAlert = false;
                 try
                 {
-                    CustomerAccountApiManager _apiManager = new CustomerAccountApiManager();
+                    CustomerAccountApiManager accountApiManager = new CustomerAccountApiManager();
                     var config = new MapperConfiguration(cfg =>
                     {
                         cfg.CreateMap<BaseModel, DeregisterRequest>();
@@ -243,7 +243,7 @@ public partial class SettingsPage : ContentPage
                     // "N" marks this device reference as inactive in the deregistration request.
                     req.Active = "N";
 
-                    var response = await _apiManager.DeregisterDevice(req);
+                    var response = await accountApiManager.DeregisterDevice(req);
                     // A response with no messages leaves the user signed in and shows nothing.
                     if (response.ResponseMessages != null)
                     {

@@ -76,21 +76,21 @@ namespace AlleRix.Views.Usage
                         cfg.CreateMap<BaseModel, UsageRequest>();
                     });
                     var mapper = config.CreateMapper();
-                    var _baseModel = AppShell.CurrentBaseModel();
-                    var _reportsRequest = mapper.Map<UsageRequest>(_baseModel);
+                    var baseModel = AppShell.CurrentBaseModel();
+                    var usageRequest = mapper.Map<UsageRequest>(baseModel);
                     // Only the first selected account site is queried; an empty site list throws
                     // and ends in the generic error notice.
-                    _reportsRequest.SiteID = AppShell.SelectedAccountSites[0].Id.ToString();
-                    _reportsRequest.SelectedDate = DateTime.Now.ToString("s");
-                    _reportsRequest.Mode = Source.Mobile;
-                    UsageResponse response = await chartApiManager.GetInvoiceUsageData(_reportsRequest);
+                    usageRequest.SiteID = AppShell.SelectedAccountSites[0].Id.ToString();
+                    usageRequest.SelectedDate = DateTime.Now.ToString("s");
+                    usageRequest.Mode = Source.Mobile;
+                    UsageResponse response = await chartApiManager.GetInvoiceUsageData(usageRequest);
                     if (response.ResponseMessage.MessageType == ResponseMessageType.Success) { ConfigureChartData(response); }
                     else
                     {
                         // Messages carrying database exception text are replaced by a generic
                         // application error instead of being shown to the user.
-                        var strResMsg = response.ResponseMessage.Message.Contains("Sql Exception:") ? AppResources.ApplicationError : response.ResponseMessage.Message;
-                        Utils.ShowSnackBar(strResMsg, AppConstants.ToastTimeSpan, ToastNotificationType.Error);
+                        var message = response.ResponseMessage.Message.Contains("Sql Exception:") ? AppResources.ApplicationError : response.ResponseMessage.Message;
+                        Utils.ShowSnackBar(message, AppConstants.ToastTimeSpan, ToastNotificationType.Error);
                     }
                 }
                 catch (Exception ex)
