@@ -1,5 +1,5 @@
 using System.Text.RegularExpressions;
-using XConstants = AlleRix.Constants;
+using AlleRix.Constants;
 
 namespace AlleRix
 {
@@ -15,7 +15,7 @@ namespace AlleRix
             {
                 // The pattern is read from AppConstants. If a match runs longer than 250 ms,
                 // RegexMatchTimeoutException is thrown instead of false being returned.
-                isValid = Regex.IsMatch(value.ToString(), XConstants.AppConstants.EmailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250));
+                isValid = Regex.IsMatch(value.ToString(), AppConstants.EmailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250));
             }
             return isValid;
         }

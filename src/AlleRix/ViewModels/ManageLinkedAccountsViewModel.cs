@@ -60,7 +60,7 @@ public partial class ManageLinkedAccountsViewModel : BaseViewModel
                                  SupplyAddress = account.SupplyAddress,
                                  AccountTypeWithSiteStatus = account.AccountType + " - " + account.SiteStatus,
                                  TotalOutstanding = account.TotalOutstanding.ToString() + " AED",
-                                 IsEnabled = (account.AccountId.ToString() != Settings.SelectedId) ? true : false
+                                 IsEnabled = account.AccountId.ToString() != Settings.SelectedId
                              };
                              LinkedAccounts.Add(accountModel);
                          }
@@ -110,8 +110,7 @@ public partial class ManageLinkedAccountsViewModel : BaseViewModel
                      LinkPartyID = Settings.SelectedId,
                      PartyCode = accountNumber
                  };
-                 var result = await customerAccountApiManager.LinkAccount(request);
-                 response = result;
+                 response = await customerAccountApiManager.LinkAccount(request);
              });
         }
         catch (Exception ex)
@@ -153,8 +152,7 @@ public partial class ManageLinkedAccountsViewModel : BaseViewModel
 
                  request.DelinkedAccounts = delinkedAccounts;
 
-                 var result = await customerAccountApiManager.DeLinkAccount(request);
-                 response = result;
+                 response = await customerAccountApiManager.DeLinkAccount(request);
              });
         }
         catch (Exception ex)

@@ -85,7 +85,7 @@ partial class PayLinkedAccountViewModel : BaseViewModel
                          TotalAmountToPay = "";
                      }
                      // When the response has no accounts this stores "0".
-                     Settings.TotalAccountDue = TotalDueBalance.ToString();
+                     Settings.TotalAccountDue = TotalDueBalance;
                  }
                  else
                  {

@@ -144,15 +144,14 @@ public class PaymentViewModel : BaseViewModel
                 string premium = "N";
                 PremiumFeeDetails = new PremiumFeeDetailsResponse();
                 var customerAccountApiManager = new Managers.CustomerAccountApiManager();
-                var premiumFeeDetails = new PremiumFeeRequest();
                 var mapperConfiguration = new MapperConfiguration(cfg =>
                 {
                     cfg.CreateMap<BaseModel, PremiumFeeRequest>();
                 });
                 var mapper = mapperConfiguration.CreateMapper();
-                premiumFeeDetails = mapper.Map<PremiumFeeRequest>(AppShell.CurrentBaseModel());
+                var premiumFeeRequest = mapper.Map<PremiumFeeRequest>(AppShell.CurrentBaseModel());
 
-                PremiumFeeDetails = await customerAccountApiManager.GetPremiumFee(premiumFeeDetails);
+                PremiumFeeDetails = await customerAccountApiManager.GetPremiumFee(premiumFeeRequest);
                 if (PremiumFeeDetails.Result.DisplayPremiumFee == "Y")
                 {
                     premium = "Y";

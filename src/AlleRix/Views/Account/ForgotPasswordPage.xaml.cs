@@ -52,9 +52,7 @@ public partial class ForgotPasswordPage : ContentPage
 
                 try
                 {
-                    var _appVersion = AppInfo.Current.VersionString;
-
-                    var res = await _apiManager.SendPasswordReminder(new()
+                                        var res = await _apiManager.SendPasswordReminder(new()
                     {
                         OSSLogin = entryWebLogin.Text,
                         DeviceID = Settings.DeviceReference,
@@ -62,7 +60,7 @@ public partial class ForgotPasswordPage : ContentPage
                         DeviceVersion = DeviceInfo.Current.VersionString,
                         DevicePlatform = DeviceInfo.Current.Platform.ToString(),
                         DeviceIdiom = DeviceInfo.Idiom.ToString(),
-                        AppVersion = _appVersion
+                        AppVersion = AppInfo.Current.VersionString
                     });
                     
                     if (res.ResponseMessages != null)
@@ -72,7 +70,7 @@ public partial class ForgotPasswordPage : ContentPage
                             // Information messages go to a notification. Other messages go to an
                             // error snack bar, with any text containing "Sql Exception:" replaced by
                             // the generic application error.
-                            if (message.MessageType.ToString() == ResponseMessageType.Information.ToString())
+                            if (message.MessageType == ResponseMessageType.Information)
                                 Utils.ShowNotification(message.Message);
                             else
                                 Utils.ShowSnackBar(message.Message.Contains("Sql Exception:") ? AlleRix.Resources.Languages.AppResources.ApplicationError : message.Message, AppConstants.ToastTimeSpan, type: ToastNotificationType.Error);

@@ -77,8 +77,7 @@ public partial class LoggedInPage : ContentPage
                 var auth_token = await SecureStorage.Default.GetAsync("auth_token");
                 // Convert.ToBoolean accepts only "True" or "False", ignoring case. Any other
                 // stored value throws, which lands in the catch and shows the error snackbar.
-                var _biometricEnabled = biometric_enabled is not null ? Convert.ToBoolean(biometric_enabled) : false;
-                var isBiometricEnabled = (_biometricEnabled);
+                var isBiometricEnabled = biometric_enabled is not null ? Convert.ToBoolean(biometric_enabled) : false;
 
                 // If biometrics are unavailable or off, or no party id is stored, the click does
                 // nothing and shows no message.
@@ -107,7 +106,7 @@ public partial class LoggedInPage : ContentPage
                         if (!ValidAppVersion())
                             return;
 
-                        await Shell.Current.GoToAsync($"//home");
+                        await Shell.Current.GoToAsync("//home");
                     }
                     else
                     {
@@ -159,11 +158,7 @@ public partial class LoggedInPage : ContentPage
             deviceDetails.AppVersion = AppInfo.Current.VersionString;
             // The check is run on the thread pool and blocked on, so the await inside does not
             // need the UI thread that this method is holding.
-            var validationResult = Task.Run(async () =>
-            {
-                var result = await _accountsApiManager.CheckMobileAppVersion(deviceDetails);
-                return result;
-            }).GetAwaiter().GetResult();
+            var validationResult = Task.Run(async () => await _accountsApiManager.CheckMobileAppVersion(deviceDetails)).GetAwaiter().GetResult();
 
             if (validationResult?.ResponseMessages != null)
             {

@@ -294,7 +294,7 @@ public partial class LoginPage : ContentPage
     {
         if (!string.IsNullOrEmpty(AppConstants.QuickPayURL))
         {
-            await Browser.Default.OpenAsync(new Uri(AppConstants.QuickPayURL), BrowserLaunchMode.SystemPreferred); ;
+            await Browser.Default.OpenAsync(new Uri(AppConstants.QuickPayURL), BrowserLaunchMode.SystemPreferred);
         }
     }
 
@@ -303,7 +303,7 @@ public partial class LoginPage : ContentPage
         // The link does nothing until contact details have loaded and include a terms URL.
         if(!string.IsNullOrEmpty(AppShell.MobileConfiguration.Unauthenticated?.TermsUrl))
         {
-            await Browser.Default.OpenAsync(new Uri(AppShell.MobileConfiguration.Unauthenticated.TermsUrl), BrowserLaunchMode.SystemPreferred); ;
+            await Browser.Default.OpenAsync(new Uri(AppShell.MobileConfiguration.Unauthenticated.TermsUrl), BrowserLaunchMode.SystemPreferred);
         }
     }
 

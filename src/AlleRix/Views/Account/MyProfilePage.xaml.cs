@@ -24,9 +24,8 @@ public partial class MyProfilePage : IQueryAttributable
         // Only a bool "editable" value sets the mode and view model; a missing key or a value of
         // another type leaves the screen out of edit mode with its current binding context.
         var valueObject = query.FirstOrDefault(a => a.Key.Equals("editable")).Value;
-        if (valueObject is bool)
+        if (valueObject is bool value)
         {
-            var value = (bool)valueObject;
             isEditScreen = value;
             BindingContext = new ProfileViewModel(value);
         }
@@ -185,7 +184,7 @@ public partial class MyProfilePage : IQueryAttributable
                     {
                         foreach (var response in resultObj.ResponseMessages)
                         {
-                            if (response.MessageType.ToString() == ResponseMessageType.Information.ToString())
+                            if (response.MessageType == ResponseMessageType.Information)
                             {
                                 Utils.ShowNotification(response.Message, ToastNotificationType.Success);
                             }

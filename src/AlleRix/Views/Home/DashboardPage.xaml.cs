@@ -156,7 +156,7 @@ public partial class DashboardPage : ContentPage
                 else
                     lblPremiumMessage.FormattedText = "";
             }
-            catch (Exception ex) { Utils.LogError(ex, GetType().Name); };
+            catch (Exception ex) { Utils.LogError(ex, GetType().Name); }
         });
     }
     private void ManageAccountsDueLabelsVisibility()

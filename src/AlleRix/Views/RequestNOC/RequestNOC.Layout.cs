@@ -122,7 +122,7 @@ public partial class RequestNOC : ContentPage
 		{
 			VerticalOptions = LayoutOptions.CenterAndExpand,
 			Text = AppResources.EFTOptOutText,
-			FontSize = (double)new OnIdiom<double> { Phone = 12, Tablet = 13 }
+			FontSize = new OnIdiom<double> { Phone = 12, Tablet = 13 }
 		};
 		switchEFTOptOut = new Switch { HorizontalOptions = LayoutOptions.EndAndExpand };
 		switchEFTOptOut.Toggled += OnOptOutSwitchChange;
@@ -143,7 +143,7 @@ public partial class RequestNOC : ContentPage
 			HorizontalOptions = LayoutOptions.Center,
 			TextColor = (Color)FindAppResource("PrimaryThemeDark"),
 			HorizontalTextAlignment = TextAlignment.Start,
-			FontSize = (double)new OnIdiom<double> { Phone = 13, Tablet = 14 }
+			FontSize = new OnIdiom<double> { Phone = 13, Tablet = 14 }
 		};
 
 		RequiredEFTBeneficiaryValidator = new RequiredValidationBehavior();
@@ -166,7 +166,7 @@ public partial class RequestNOC : ContentPage
 		{
 			VerticalOptions = LayoutOptions.CenterAndExpand,
 			Text = AppResources.EFTBeneficiaryApprovedText,
-			FontSize = (double)new OnIdiom<double> { Phone = 12, Tablet = 13 }
+			FontSize = new OnIdiom<double> { Phone = 12, Tablet = 13 }
 		};
 		switchEFTBeneficiaryApproved = new Switch { HorizontalOptions = LayoutOptions.EndAndExpand, IsToggled = false };
 		switchEFTBeneficiaryApproved.Toggled += OnBeneficiaryApprovedChange;
@@ -275,14 +275,14 @@ public partial class RequestNOC : ContentPage
 			IsRunning = true,
 			HorizontalOptions = LayoutOptions.Center,
 			Color = Colors.White,
-			Margin = (Thickness)new OnPlatform<Thickness>
+			Margin = new OnPlatform<Thickness>
 			{
 				Platforms =
 				{
 					new On { Platform = new List<string> { "iOS" }, Value = new Thickness(0, 0, 10, 0) }
 				}
 			},
-			Scale = (double)new OnPlatform<double>
+			Scale = new OnPlatform<double>
 			{
 				Platforms =
 				{

@@ -45,9 +45,7 @@ namespace AlleRix.Views.RequestNOC
                     // two such messages file it twice and none files it never.
                     foreach (var item in response.ResponseMessages)
                     {
-                        // Message types are compared by their string names, so a type outside the
-                        // enum's named values never matches Information.
-                        if (item.MessageType.ToString() != ResponseMessageType.Information.ToString())
+                        if (item.MessageType != ResponseMessageType.Information)
                         {
                             Utils.ShowNotification(item.Message, ToastNotificationType.Warning);
 
@@ -73,7 +71,7 @@ namespace AlleRix.Views.RequestNOC
                         {
                             foreach (var nocMessage in nocResponse.ResponseMessages)
                             {
-                                if (nocMessage.MessageType.ToString() == ResponseMessageType.Information.ToString())
+                                if (nocMessage.MessageType == ResponseMessageType.Information)
                                 {
                                     // Any Information reply that mentions a SQL exception shows
                                     // the generic application error instead of the raw text.

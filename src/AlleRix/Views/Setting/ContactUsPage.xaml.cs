@@ -214,7 +214,7 @@ public partial class ContactUsPage : ContentPage
                             // than Error counts as success and clears the description. Error text
                             // containing "Sql Exception:" is replaced with the generic application
                             // error.
-                            if (responseMessage.MessageType.ToString() != ResponseMessageType.Error.ToString())
+                            if (responseMessage.MessageType != ResponseMessageType.Error)
                             {
                                 editorDescription.Text = string.Empty;
                                 Utils.ShowSnackBar(responseMessage.Message, AppConstants.ToastTimeSpan,

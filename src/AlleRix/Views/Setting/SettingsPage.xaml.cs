@@ -49,8 +49,7 @@ public partial class SettingsPage : ContentPage
                 var dataSource = await lookupManager.GetLookupDetails(AppConstants.LookupCodes.MobileLanguage);
                 languageList = dataSource.ToList();
 
-                var AccountName = AppShell.CurrentUser?.AccountName;
-                lblAccountName.Text = AccountName;
+                lblAccountName.Text = AppShell.CurrentUser?.AccountName;
             }
             catch (Exception ex)
             {
@@ -172,10 +171,9 @@ public partial class SettingsPage : ContentPage
             {
                 foreach (var item in languageCode)
                 {
-                    string code = item;
                     // The action sheet returns the display string, so the culture code is found by
                     // substring, e.g. "en-US" inside "English (en-US)".
-                    if (selectedAction.ToString().Contains(code))
+                    if (selectedAction.Contains(item))
                     {
                         // Picking the language already in use rebuilds nothing.
                         if (item != AppResources.Culture.Name)
@@ -252,7 +250,7 @@ public partial class SettingsPage : ContentPage
                             // Each message that is not of the error type triggers a logout and its
                             // text is shown as a snackbar. Error messages produce no feedback
                             // here.
-                            if (res.MessageType.ToString() != Tally.Engage.Models.ResponseMessageType.Error.ToString())
+                            if (res.MessageType != Tally.Engage.Models.ResponseMessageType.Error)
                             {
                                 await AppShell.Current.Logout();
                                 Utils.ShowSnackBar(res.Message, AppConstants.ToastTimeSpan, Tally.Engage.Models.ToastNotificationType.Info);
