@@ -95,7 +95,7 @@ namespace AlleRix.Views.Account
             loginGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30) });
             loginGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            webLoginIcon = new Label { FontFamily = "FontAwesome", Text = "\uF007" };
+            webLoginIcon = new Label { FontFamily = "FontAwesome", Text = FontAwesome.FAUser };
             webLoginIcon.SetBinding(VisualElement.StyleProperty,
                 new Binding("IsValid", converter: GetStaticResource<IValueConverter>("boolToStyleIcon"), source: webLoginValidator));
             webLoginIconView = new ContentView { Content = webLoginIcon };
@@ -135,7 +135,7 @@ namespace AlleRix.Views.Account
                 new Binding("IsValid", converter: GetStaticResource<IValueConverter>("boolToStyleWebLogin"), source: webLoginValidator));
             loginGrid.Children.Add(lblUsernameMsg);
 
-            passwordSuccessErrorIcon = new Label { FontFamily = "FontAwesome", Text = "\uF023" };
+            passwordSuccessErrorIcon = new Label { FontFamily = "FontAwesome", Text = FontAwesome.FALock };
             passwordSuccessErrorIcon.SetBinding(VisualElement.StyleProperty,
                 new Binding("IsValid", converter: GetStaticResource<IValueConverter>("boolToStyleIcon"), source: requiredPassValidator));
             passIconView = new ContentView { Content = passwordSuccessErrorIcon };
@@ -283,7 +283,7 @@ namespace AlleRix.Views.Account
             {
                 FontFamily = "FontAwesome",
                 Style = GetStaticResource<Style>("LabelLinkStyle"),
-                Text = "\uF08E"
+                Text = FontAwesome.FAExternalLink
             };
             termsStack.Children.Add(lblTermsIcon);
             rootGrid.Children.Add(termsStack);

@@ -25,11 +25,7 @@ public partial class PaymentPage : ContentPage
 			RowDefinitions ={
 				new RowDefinition
 				{
-					Height = GridLength .Auto ,
-				},
-				new RowDefinition
-				{
-					Height = GridLength .Auto,
+					Height = GridLength.Auto,
 				},
 				new RowDefinition
 				{
@@ -37,11 +33,15 @@ public partial class PaymentPage : ContentPage
 				},
 				new RowDefinition
 				{
-					Height = GridLength.Auto ,
+					Height = GridLength.Auto,
 				},
 				new RowDefinition
 				{
-					Height = GridLength.Auto ,
+					Height = GridLength.Auto,
+				},
+				new RowDefinition
+				{
+					Height = GridLength.Auto,
 				},
 				new RowDefinition
 				{
@@ -65,7 +65,7 @@ public partial class PaymentPage : ContentPage
 		var accountNameLabel = new Label
 		{
 			Style = (Style)FindResource("SmallLabelStyle"),
-			FontAttributes = FontAttributes .Bold ,
+			FontAttributes = FontAttributes.Bold,
 		};
 		accountNameLabel.SetBinding(Label.TextProperty, nameof(Invoice.AccountName));
 		var partyCodeLabel = new Label
@@ -96,7 +96,7 @@ public partial class PaymentPage : ContentPage
 		var totalBalanceLabel = new Label
 		{
 			Style = (Style)FindResource("SmallLabelStyle"),
-			FontAttributes = FontAttributes .Bold ,
+			FontAttributes = FontAttributes.Bold,
 		};
 		totalBalanceLabel.SetBinding(Label.TextProperty, nameof(Invoice.TotalBalance));
 		var overDueStack = new StackLayout
@@ -120,7 +120,7 @@ public partial class PaymentPage : ContentPage
 		var invoiceDueDateLabel = new Label
 		{
 			Style = (Style)FindResource("SmallLabelStyle"),
-			FontAttributes = FontAttributes .Bold ,
+			FontAttributes = FontAttributes.Bold,
 		};
 		invoiceDueDateLabel.SetBinding(Label.TextProperty, nameof(Invoice.InvoiceDueDate));
 		var dueDateStack = new StackLayout
@@ -149,7 +149,7 @@ public partial class PaymentPage : ContentPage
 		var invoiceAmountLabel = new Label
 		{
 			Style = (Style)FindResource("SmallLabelStyle"),
-			FontAttributes = FontAttributes .Bold ,
+			FontAttributes = FontAttributes.Bold,
 		};
 		invoiceAmountLabel.SetBinding(Label.TextProperty, nameof(Invoice.InvoiceAmount));
 		var invoiceAmountStack = new StackLayout
@@ -170,7 +170,7 @@ public partial class PaymentPage : ContentPage
 		var recentPaymentsLabel = new Label
 		{
 			Style = (Style)FindResource("SmallLabelStyle"),
-			FontAttributes = FontAttributes .Bold ,
+			FontAttributes = FontAttributes.Bold,
 		};
 		recentPaymentsLabel.SetBinding(Label.TextProperty, nameof(Invoice.RecentPayments));
 		var recentPaymentsStack = new StackLayout

@@ -65,7 +65,7 @@ public partial class RequestNOC : ContentPage
 			FontFamily = "FontAwesome",
 			TextColor = (Color)FindAppResource("PrimaryThemeDark"),
 			VerticalTextAlignment = TextAlignment.Center,
-			Text = "\uF073"
+			Text = FontAwesome.FACalendar
 		};
 		dpMoveOutDate = new DatePicker { Format = "dd/MM/yyyy" };
 		var moveOutDateRow = new HorizontalStackLayout { Spacing = 5 };
@@ -222,7 +222,7 @@ public partial class RequestNOC : ContentPage
 			HorizontalOptions = LayoutOptions.End,
 			TextColor = (Color)FindAppResource("Black"),
 			VerticalTextAlignment = TextAlignment.Center,
-			Text = "\uF107"
+			Text = FontAwesome.FAAngleDown
 		};
 
 		var bankPickerGrid = new Grid
